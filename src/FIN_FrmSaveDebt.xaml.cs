@@ -1,0 +1,25 @@
+using Logic.Managers.Util;
+using Logic.Models.Finance;
+using System.Windows;
+using Logic;
+
+namespace BrataVan
+{
+    /// <summary>
+    /// Interaction logic for FIN_FrmSaveDebt.xaml
+    /// </summary>
+    public partial class FIN_FrmSaveDebt : Window
+    {
+        /// <summary>
+        /// The caller sets these after construction, since the constructor only builds the UI.
+        /// </summary>
+        public int _WalletID { get; set; }
+        public int _IdUsuario { get; set; }
+
+        public FIN_FrmSaveDebt()
+        {
+            InitializeComponent();
+        }
+    }
+
+}
