@@ -6,7 +6,6 @@ using Logic.Managers.Auth;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using BrataVan.Pages.UTIL;
 using Logic.Managers;
 namespace BrataVan;
 /// <summary>

@@ -6,7 +6,6 @@ using BrataVan.ViewModel.Finance;
 using BrataVan.Pages;
 using BrataVan.ViewModel;
 using BrataVan.ViewModel.Ghatering;
-using BrataVan.ViewModel.Accounting;
 
 namespace BrataVan;
 /// <summary>

@@ -1,8 +1,4 @@
-using BrataVan.UserControls.Inventory;
-using HandyControl.Themes;
 using LiveCharts;
-using Logic.Classes.Admin;
-using Logic.Models.Admin;
 using System;
 using System.Globalization;
 using System.Windows;

@@ -1,5 +1,4 @@
 using Logic.Managers.Contraloria;
-using Logic.Models.Caja;
 using Logic.Models.Contraloria;
 using System;
 using System.Collections.Generic;

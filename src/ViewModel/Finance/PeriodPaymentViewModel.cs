@@ -1,7 +1,6 @@
 using BrataVan.Helpers;
 using BrataVan.Middleware;
 using HandyControl.Controls;
-using HandyControl.Expression.Media;
 using Logic.Managers;
 using Logic.Models;
 using System;

@@ -8,7 +8,6 @@ using System.Data.SqlClient;
 using System.Windows;
 using Logic.Helpers;
 using Logic.Managers.Acopio;
-using Logic.UIWeb;
 using Microsoft.Win32;
 using View.Ghatering;
 

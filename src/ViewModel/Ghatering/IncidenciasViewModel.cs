@@ -6,7 +6,6 @@ using System.Data;
 using System.Data.SqlClient;
 using Logic.Helpers;
 using Logic.Managers.Acopio;
-using Logic.UIWeb;
 using Microsoft.Win32;
 using View.Ghatering;
 

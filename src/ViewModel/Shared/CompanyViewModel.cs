@@ -1,6 +1,4 @@
 #nullable disable
-using BrataVan.Model.Auth;
-using BrataVan.ViewModel.CONTPAQ;
 using Logic.Managers;
 using Logic.Managers.Auth;
 using Logic.Managers.CONTPAQ;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using BrataVan.ViewModel.Autorizaciones;
 using Logic;
 using System.Data;
 using System.Windows.Data;

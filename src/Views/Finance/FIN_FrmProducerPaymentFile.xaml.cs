@@ -1,7 +1,6 @@
 using Logic.Managers.Acopio;
 using Logic.Models.Acopio;
 using Logic.Models.Contraloria;
-using Logic.Utils;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Logic.Models.Requisition;
-using Logic.Requisition.Wallets;
 using Logic.Models;
-using Logic.Requisition.Requisitions;
 using Logic.Managers.Finance;
 using Logic.Managers;
 using BrataVan.ViewModel.Finance;

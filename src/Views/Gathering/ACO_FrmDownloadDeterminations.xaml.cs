@@ -1,10 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using BrataVan.Pages;
-using Logic.Models.Requisition;
-using Logic.Requisition.Wallets;
 using Logic.Models;
-using Logic.Requisition.Requisitions;
 using Logic.Managers.Finance;
 using Logic.Managers;
 

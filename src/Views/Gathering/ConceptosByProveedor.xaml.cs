@@ -1,6 +1,5 @@
 using Logic.Managers.Acopio;
 using Logic.Models.Acopio;
-using Logic.Utils;
 using Microsoft.Win32;
 using OfficeOpenXml;
 using System;

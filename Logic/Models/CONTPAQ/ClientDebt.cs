@@ -1,0 +1,7 @@
+namespace Logic.Models.CONTPAQ
+{
+    public class ClientDebt
+    {
+        public string SERVICETYPE { get; set; }
+    }
+}

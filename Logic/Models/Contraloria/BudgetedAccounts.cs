@@ -1,0 +1,6 @@
+namespace Logic.Models.Contraloria
+{
+    public class BudgetedAccounts
+    {
+    }
+}

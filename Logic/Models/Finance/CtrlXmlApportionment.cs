@@ -1,0 +1,10 @@
+namespace Logic.Models.Finance
+{
+    public class CtrlXmlApportionment
+    {
+        public double Amount { get; set; }
+        public string Moneda { get; set; }
+        public int Xml_Id { get; set; }
+        public int IdUserCreated { get; set; }
+    }
+}

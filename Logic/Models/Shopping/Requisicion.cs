@@ -1,0 +1,7 @@
+namespace Logic.Models.Shopping
+{
+    public class Requisicion
+    {
+        public int id_requi { get; set; }
+    }
+}
