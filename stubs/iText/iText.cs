@@ -65,7 +65,7 @@ namespace iText.IO.Image
 
     public static class ImageDataFactory
     {
-        public static ImageData Create(string filename) => new ImageData(Its.Image.GetInstance(filename));
+        public static ImageData Create(string filename) => new ImageData(Its.Image.GetInstance(Path.GetFullPath(filename)));
     }
 }
 
