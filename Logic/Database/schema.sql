@@ -128,3 +128,85 @@ CREATE TABLE FIN_CtrlScheduledPayment (
 
 INSERT INTO FIN_Company (Id_Empresa, Name) VALUES
     (1, 'Agro-Mich'), (2, 'TRM'), (3, 'Villita'), (4, 'Empacadora'), (7, 'Agro-Jal');
+
+-- Issue 3: sign-in, weeks, error log, provider bank accounts and the accounting system's customer documents
+
+CREATE TABLE AUT_User (
+    Id_User serial PRIMARY KEY,
+    UserName varchar(100) NOT NULL UNIQUE,
+    Password varchar(200) NOT NULL,
+    EnableFinances boolean NOT NULL DEFAULT false,
+    EnableShopping boolean NOT NULL DEFAULT false,
+    EnableBudgets boolean NOT NULL DEFAULT false,
+    IsSuperUser boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE AUT_Role (
+    Role_ID serial PRIMARY KEY,
+    RoleName varchar(100) NOT NULL
+);
+
+CREATE TABLE AUT_UserRole (
+    Id_User int NOT NULL REFERENCES AUT_User (Id_User),
+    Role_ID int NOT NULL REFERENCES AUT_Role (Role_ID),
+    PRIMARY KEY (Id_User, Role_ID)
+);
+
+CREATE TABLE AUT_RolePermission (
+    Role_ID int NOT NULL REFERENCES AUT_Role (Role_ID),
+    Permission varchar(100) NOT NULL,
+    PRIMARY KEY (Role_ID, Permission)
+);
+
+-- Cada entrada de un usuario a un área (FINANZAS, COMPRAS, PRESUPUESTOS)
+CREATE TABLE AUT_EntryRegistration (
+    EntryRegistration_ID serial PRIMARY KEY,
+    Id_User int NOT NULL REFERENCES AUT_User (Id_User),
+    Area varchar(20) NOT NULL,
+    DateEntry timestamp NOT NULL
+);
+
+-- Semanas ISO (lunes a domingo) de los años que ofrece el resumen de empresas
+CREATE TABLE UTIL_Week (
+    Week_Id serial PRIMARY KEY,
+    Year int NOT NULL,
+    WeekNumber int NOT NULL,
+    DateInit date NOT NULL,
+    DateEnd date NOT NULL
+);
+
+INSERT INTO UTIL_Week (Year, WeekNumber, DateInit, DateEnd)
+SELECT EXTRACT(isoyear FROM d)::int, EXTRACT(week FROM d)::int, d::date, (d + interval '6 days')::date
+FROM generate_series(date '2024-01-01', date '2026-12-28', interval '7 days') AS d;
+
+CREATE TABLE UTIL_ErrorLog (
+    ErrorLog_ID serial PRIMARY KEY,
+    IdUser int NOT NULL,
+    ErrorMessage varchar(4000),
+    LogDate timestamp NOT NULL
+);
+
+-- Cuentas bancarias de un proveedor en una cartera; una es la principal
+CREATE TABLE UTIL_ProviderDataBank (
+    id_providerDataBank serial PRIMARY KEY,
+    Provider_ID int NOT NULL REFERENCES UTIL_Provider (Provider_ID),
+    Wallet_ID int NOT NULL,
+    BankNameMXN varchar(100),
+    ClabeMXN varchar(30),
+    BankNameUSD varchar(100),
+    ClabeUSD varchar(30),
+    Referencia varchar(100),
+    IsPrincipal boolean NOT NULL DEFAULT false,
+    IdUserCreated int,
+    IdUserModified int
+);
+
+-- Documentos de clientes del sistema contable (CONTPAQ). Report_ID 11 a 18 es el conjunto de una empresa:
+-- impar = ingresos por cobrar, par = pagos (11/12 Agro-Mich, 13/14 TRM, 15/16 Villita, 17/18 Agro-Jal)
+CREATE TABLE CONTPAQ_CustomerDocument (
+    Document_ID serial PRIMARY KEY,
+    Report_ID int NOT NULL,
+    CustomerName varchar(300),
+    ServiceType varchar(100),
+    Pending numeric(18,2) NOT NULL DEFAULT 0
+);

@@ -13,7 +13,7 @@ namespace Logic.Managers.Util
             Run(() =>
             {
                 var sql = "SELECT " + Columns + " FROM UTIL_Provider WHERE IsEnabled = @IsEnabled";
-                if (walletId != null)
+                if (walletId > 0)
                     sql += " AND Wallet_ID = @walletId";
                 DataList = DbHelper.GetTable(sql + " ORDER BY Provider_ID", new { IsEnabled = true, walletId })
                     .Rows.Cast<DataRow>().Select(Map).ToList();
