@@ -18,6 +18,11 @@ namespace BrataVan
             InitializeComponent();
         }
 
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            DataContext = new BrataVan.ViewModel.Finance.PeriodPaymentViewModel(_WalletID);
+        }
+
         /// <summary>
         /// Runs on every cell edit and saves the whole row, so each edited cell costs one update
         /// call.

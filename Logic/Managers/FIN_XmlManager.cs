@@ -1,0 +1,42 @@
+using Logic.Database;
+using Logic.Models.Finance;
+
+namespace Logic.Managers
+{
+    public class FIN_XmlManager : BaseManager<Xml>
+    {
+        /// <summary>Guarda la factura con sus conceptos; un UUID ya registrado no se guarda otra vez.</summary>
+        public void Insert(Xml model)
+        {
+            Run(() =>
+            {
+                using var connection = DbHelper.GetConnection();
+                using var transaction = connection.BeginTransaction();
+                if (Convert.ToInt32(DbHelper.CreateCommand(connection, "SELECT COUNT(*) FROM FIN_Xml WHERE UUID = @UUID", new { model.UUID }, transaction).ExecuteScalar()) > 0)
+                    throw new InvalidOperationException($"La factura con UUID {model.UUID} ya está registrada.");
+
+                model.Xml_Id = DbHelper.Insert(connection,
+                    "INSERT INTO FIN_Xml (UUID, Folio, DateFactura, ProviderName, ProviderRFC, ReceptorRFC, Moneda, MetodoPago, TotalMXN, TotalUSD, PendingMXN, PendingUSD, " +
+                    "PaymentConcept, TotalRetenciones, TotalImpuestosTransladados, TasaCuota, FileName, IdUserCreated, DateCreated) " +
+                    "VALUES (@UUID, @Folio, @DateFactura, @ProviderName, @ProviderRFC, @ReceptorRFC, @Moneda, @MetodoPago, @TotalMXN, @TotalUSD, @TotalMXN, @TotalUSD, " +
+                    "@PaymentConcept, @TotalRetenciones, @TotalImpuestosTransladados, @TasaCuota, @FileName, @IdUserCreated, @DateCreated)",
+                    new
+                    {
+                        model.UUID, model.Folio, model.DateFactura, model.ProviderName, model.ProviderRFC, model.ReceptorRFC, model.Moneda, model.MetodoPago,
+                        model.TotalMXN, model.TotalUSD, model.PaymentConcept, model.TotalRetenciones, model.TotalImpuestosTransladados, model.TasaCuota,
+                        model.FileName, model.IdUserCreated, DateCreated = DateTime.Now
+                    }, transaction);
+
+                foreach (var concept in model.ConceptsXml ?? new List<ConceptosXml>())
+                    DbHelper.CreateCommand(connection,
+                        "INSERT INTO FIN_ConceptosXml (Xml_Id, Cantidad, Description, ClaveProdServ, ValorUnitario, TotalMXN, TotalUSD) " +
+                        "VALUES (@Xml_Id, @Cantidad, @Description, @ClaveProdServ, @ValorUnitario, @TotalMXN, @TotalUSD)",
+                        new { model.Xml_Id, concept.Cantidad, concept.Description, concept.ClaveProdServ, concept.ValorUnitario, concept.TotalMXN, concept.TotalUSD },
+                        transaction).ExecuteNonQuery();
+
+                InsertedId = model.Xml_Id;
+                transaction.Commit();
+            });
+        }
+    }
+}
