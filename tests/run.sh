@@ -20,7 +20,7 @@ pg_lsclusters -h | grep -q "^$version main" || pg_createcluster "$version" main 
 pg_ctlcluster "$version" main start 2>/dev/null || true
 until su postgres -c "pg_isready -q"; do sleep 1; done
 
-su postgres -c "psql -q -v ON_ERROR_STOP=1" <<SQL
+su postgres -c "psql -q -d postgres -v ON_ERROR_STOP=1" <<SQL
 DO \$\$ BEGIN
   IF NOT EXISTS (SELECT FROM pg_roles WHERE rolname = 'bratavan') THEN
     CREATE ROLE bratavan LOGIN PASSWORD 'bratavan';
@@ -31,5 +31,7 @@ CREATE DATABASE $db OWNER bratavan;
 SQL
 PGPASSWORD=bratavan psql -q -v ON_ERROR_STOP=1 -h localhost -U bratavan -d "$db" -f Logic/Database/schema.sql >/dev/null
 
-export PGDATABASE="$db"
-dotnet test tests/BrataVan.Tests/BrataVan.Tests.csproj "$@"
+# The connection strings name no database: point the built test config at this one.
+dotnet build tests/BrataVan.Tests/BrataVan.Tests.csproj
+sed -i "s/Host=localhost;/Host=localhost;Database=$db;/" tests/BrataVan.Tests/bin/Debug/net10.0-windows/testhost.dll.config
+dotnet test tests/BrataVan.Tests/BrataVan.Tests.csproj --no-build "$@"

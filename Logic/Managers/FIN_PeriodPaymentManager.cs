@@ -61,14 +61,16 @@ namespace Logic.Managers
             });
         }
 
+        private static DateTime ToDate(object value) => value is DateOnly date ? date.ToDateTime(TimeOnly.MinValue) : Convert.ToDateTime(value);
+
         private static PeriodPayment Map(DataRow row)
         {
             return new PeriodPayment
             {
                 PeriodPayment_ID = Convert.ToInt32(row["PeriodPayment_ID"]),
                 Wallet_ID = Convert.ToInt32(row["Wallet_ID"]),
-                DateInit = Convert.ToDateTime(row["DateInit"]),
-                DateEnd = Convert.ToDateTime(row["DateEnd"]),
+                DateInit = ToDate(row["DateInit"]),
+                DateEnd = ToDate(row["DateEnd"]),
                 WeekNumber = Convert.ToInt32(row["WeekNumber"]),
                 IsActual = Convert.ToBoolean(row["IsActual"]),
                 IdUserCreated = row["IdUserCreated"] as int? ?? 0,

@@ -16,9 +16,11 @@ namespace Logic.Managers.Util
                     .Rows.Cast<DataRow>().Select(row => new UTIL_Week
                     {
                         Week_Id = Convert.ToInt32(row["Week_Id"]),
-                        IsActual = Convert.ToDateTime(row["DateInit"]) <= today && today <= Convert.ToDateTime(row["DateEnd"])
+                        IsActual = ToDate(row["DateInit"]) <= today && today <= ToDate(row["DateEnd"])
                     }).ToList();
             });
         }
+
+        private static DateTime ToDate(object value) => value is DateOnly date ? date.ToDateTime(TimeOnly.MinValue) : Convert.ToDateTime(value);
     }
 }
