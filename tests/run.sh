@@ -33,5 +33,5 @@ PGPASSWORD=bratavan psql -q -v ON_ERROR_STOP=1 -h localhost -U bratavan -d "$db"
 
 # The connection strings name no database: point the built test config at this one.
 dotnet build tests/BrataVan.Tests/BrataVan.Tests.csproj
-sed -i "s/Host=localhost;/Host=localhost;Database=$db;/" tests/BrataVan.Tests/bin/Debug/net10.0-windows/testhost.dll.config
+sed -i "s/Host=localhost;\(Database=[^;]*;\)*/Host=localhost;Database=$db;/" tests/BrataVan.Tests/bin/Debug/net10.0-windows/testhost.dll.config
 dotnet test tests/BrataVan.Tests/BrataVan.Tests.csproj --no-build "$@"
