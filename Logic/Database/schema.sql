@@ -128,3 +128,40 @@ CREATE TABLE FIN_CtrlScheduledPayment (
 
 INSERT INTO FIN_Company (Id_Empresa, Name) VALUES
     (1, 'Agro-Mich'), (2, 'TRM'), (3, 'Villita'), (4, 'Empacadora'), (7, 'Agro-Jal');
+
+-- Issue 4: carteras 1 y 2 (el par de los libros de saldos y pagos), requisiciones y prorrateo de facturas
+INSERT INTO FIN_Wallet (Wallet_ID, Name, Id_Empresa) VALUES
+    (1, 'Cartera proveedores', 1), (2, 'Proveedores Pago', 1);
+SELECT setval(pg_get_serial_sequence('fin_wallet', 'wallet_id'), (SELECT MAX(Wallet_ID) FROM FIN_Wallet));
+
+-- Compras (ComprasConnection): requisiciones, sus partidas y la lista de compra que factura cada Xml_Id
+CREATE TABLE SHOP_Requisicion (
+    id_requi serial PRIMARY KEY
+);
+
+CREATE TABLE SHOP_ListaCompra (
+    id_ListaCompra serial PRIMARY KEY,
+    Xml_Id int,
+    Material varchar(300),
+    Cantidad numeric(18,4) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE SHOP_RequisicionDetalle (
+    id_partida serial PRIMARY KEY,
+    id_requi int NOT NULL REFERENCES SHOP_Requisicion (id_requi),
+    id_ListaCompra int REFERENCES SHOP_ListaCompra (id_ListaCompra),
+    Material varchar(300),
+    Cantidad numeric(18,4) NOT NULL DEFAULT 0
+);
+
+-- Monto de una factura asignado a cada renglón de su lista de compra
+CREATE TABLE FIN_CtrlXmlApportionment (
+    CtrlXmlApportionment_ID serial PRIMARY KEY,
+    Xml_Id int NOT NULL REFERENCES FIN_Xml (Xml_Id),
+    id_ListaCompra int NOT NULL,
+    Amount numeric(18,2) NOT NULL DEFAULT 0,
+    Moneda varchar(10),
+    IdUserCreated int,
+    DateCreated timestamp,
+    UNIQUE (Xml_Id, id_ListaCompra)
+);

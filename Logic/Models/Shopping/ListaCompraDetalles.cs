@@ -1,7 +1,13 @@
+using Logic.Models.Finance;
+
 namespace Logic.Models.Shopping
 {
-    public class ListaCompraDetalles
+    /// <summary>
+    /// Renglón de la lista de compra que cubre una factura, con el monto de la factura que se le asigna.
+    /// </summary>
+    public class ListaCompraDetalles : CtrlXmlApportionment
     {
-        public int id_ListaCompra { get; set; }
+        public string Material { get; set; }
+        public double Cantidad { get; set; }
     }
 }
