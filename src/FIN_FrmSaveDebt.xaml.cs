@@ -2,6 +2,7 @@ using Logic.Managers.Util;
 using Logic.Models.Finance;
 using System.Windows;
 using Logic;
+using BrataVan.ViewModel.Finance;
 
 namespace BrataVan
 {
@@ -19,6 +20,14 @@ namespace BrataVan
         public FIN_FrmSaveDebt()
         {
             InitializeComponent();
+            DataContext = new SaveDebtViewModel();
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            var viewModel = (SaveDebtViewModel)DataContext;
+            viewModel._WalletID = _WalletID;
+            viewModel._IdUsuario = _IdUsuario;
         }
     }
 

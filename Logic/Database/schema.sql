@@ -164,6 +164,8 @@ CREATE TABLE FIN_CtrlXmlApportionment (
     IdUserCreated int,
     DateCreated timestamp,
     UNIQUE (Xml_Id, id_ListaCompra)
+);
+
 -- Issue 3: sign-in, weeks, error log, provider bank accounts and the accounting system's customer documents
 
 CREATE TABLE AUT_User (

@@ -10,7 +10,7 @@ namespace Logic.Managers
     public class FIN_WalletManager : BaseManager<Wallet>
     {
         private const string Select =
-            "SELECT w.Wallet_ID, w.Name, c.Name AS Empresa, w.MainPhoto FROM FIN_Wallet w " +
+            "SELECT w.Wallet_ID, w.Name, w.Id_Empresa, c.Name AS Empresa, w.MainPhoto FROM FIN_Wallet w " +
             "JOIN FIN_Company c ON c.Id_Empresa = w.Id_Empresa ";
 
         public Wallet Get(int walletId)
@@ -30,6 +30,7 @@ namespace Logic.Managers
         {
             Wallet_ID = Convert.ToInt32(row["Wallet_ID"]),
             Name = row["Name"] as string,
+            Id_Empresa = Convert.ToInt32(row["Id_Empresa"]),
             Empresa = row["Empresa"] as string,
             MainPhoto = row["MainPhoto"] as string
         };

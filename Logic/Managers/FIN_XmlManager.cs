@@ -38,5 +38,34 @@ namespace Logic.Managers
                 transaction.Commit();
             });
         }
+
+        /// <summary>Las facturas CFDI subidas (con UUID), de la más reciente a la más antigua.</summary>
+        public List<Xml> GetAllBy()
+        {
+            DataList = Run(() => DbHelper.GetTable(
+                "SELECT Xml_Id, UUID, Folio, DateFactura, ProviderName, ProviderRFC, ReceptorRFC, Moneda, MetodoPago, TotalMXN, TotalUSD, " +
+                "PaymentConcept, TotalRetenciones, TotalImpuestosTransladados, TasaCuota, FileName, IdUserCreated FROM FIN_Xml " +
+                "WHERE UUID IS NOT NULL ORDER BY Xml_Id DESC").Rows.Cast<System.Data.DataRow>().Select(row => new Xml
+                {
+                    Xml_Id = Convert.ToInt32(row["Xml_Id"]),
+                    UUID = row["UUID"] as string,
+                    Folio = row["Folio"] as string,
+                    DateFactura = row["DateFactura"] as DateTime?,
+                    ProviderName = row["ProviderName"] as string,
+                    ProviderRFC = row["ProviderRFC"] as string,
+                    ReceptorRFC = row["ReceptorRFC"] as string,
+                    Moneda = row["Moneda"] as string,
+                    MetodoPago = row["MetodoPago"] as string,
+                    TotalMXN = Convert.ToDouble(row["TotalMXN"]),
+                    TotalUSD = Convert.ToDouble(row["TotalUSD"]),
+                    PaymentConcept = row["PaymentConcept"] as string,
+                    TotalRetenciones = Convert.ToDouble(row["TotalRetenciones"]),
+                    TotalImpuestosTransladados = Convert.ToDouble(row["TotalImpuestosTransladados"]),
+                    TasaCuota = Convert.ToDouble(row["TasaCuota"]),
+                    FileName = row["FileName"] as string,
+                    IdUserCreated = row["IdUserCreated"] as int? ?? 0
+                }).ToList()) ?? new List<Xml>();
+            return DataList;
+        }
     }
 }

@@ -1,3 +1,6 @@
+using BrataVan.Helpers;
+using BrataVan.Middleware;
+using BrataVan.ViewModel.Finance;
 using Logic.Database;
 using Logic.Managers;
 using Logic.Managers.Finance;
@@ -12,6 +15,13 @@ public class WalletsDebtsTests
 {
     internal static int NewWallet(string name = "Cartera proveedores", int idCompany = 3) =>
         DbHelper.Insert("INSERT INTO FIN_Wallet (Name, Id_Empresa) VALUES (@name, @idCompany)", new { name, idCompany });
+
+    internal static int NewCompany()
+    {
+        var id = Random.Shared.Next(1000, int.MaxValue);
+        DbHelper.Execute("INSERT INTO FIN_Company (Id_Empresa, Name) VALUES (@id, @name)", new { id, name = "Empresa " + id });
+        return id;
+    }
 
     internal static int NewPeriod(int walletId, bool isActual = true) =>
         DbHelper.Insert("INSERT INTO FIN_PeriodPayment (Wallet_ID, DateInit, DateEnd, WeekNumber, IsActual) VALUES (@walletId, @d, @d, 1, @isActual)",
@@ -121,5 +131,89 @@ public class WalletsDebtsTests
         Assert.Equal(requiId, Assert.Single(manager.GetRequisition(xmlId)).id_requi);
         Assert.Equal(new[] { lineId, 0 }, manager.GetRequisitionPartidas(requiId).Select(p => p.id_ListaCompra));
         Assert.True(manager.Success);
+    }
+
+    [Fact]
+    public void WalletViewModel_ListsCompanyWallets_GroupIds_AndChartFigures()
+    {
+        var idCompany = NewCompany();
+        var providersId = NewWallet("Cartera proveedores", idCompany);
+        NewWallet("Cartera nacional", idCompany);
+        var periodId = NewPeriod(providersId);
+        NewDebt(providersId, "E1", 100);
+        var paymentManager = new FIN_CtrlScheduledPaymentManager();
+        var debts = new FIN_DebtManager().GetAllBy_v2(providersId);
+        debts[0].TotalMXN = 40;
+        paymentManager.InsertSpecialDebt(debts, 7, periodId, "Pago");
+
+        var vm = new WalletViewModel(idCompany, 7);
+
+        Assert.Equal($"Carteras Empresa {idCompany}", vm.Title);
+        Assert.Equal(new[] { "Cartera proveedores", "Cartera nacional" }, vm.Wallets.Select(w => w.Name));
+        Assert.Equal((providersId, 0, 0), (vm.ProvidersWalletId, vm.ProjectsWalletId, vm.FruitWalletId));
+        Assert.Equal(new[] { 60.0, 0, 40, 0 }, vm.ProvidersChart.Select(s => ((IEnumerable<double>)s.Values).Single()));
+        Assert.Empty(vm.FruitChart);
+        Assert.Equal("E1", Assert.Single(vm.ScheduledPayments).Folio);
+    }
+
+    [Fact]
+    public void DebtAndScheduledPaymentViewModels_ReloadOnTheirMessages()
+    {
+        var walletId = NewWallet();
+        var periodId = NewPeriod(walletId);
+        NewDebt(walletId, "F1", 500);
+        using var debtsVm = new DebtViewModel(walletId, 7);
+        using var paymentsVm = new CtrlScheduledPaymentViewModel(walletId);
+        Assert.Equal(periodId, paymentsVm.Period.PeriodPayment_ID);
+        Assert.Empty(paymentsVm.Payments);
+
+        var debts = debtsVm.Debts.ToList();
+        debts[0].TotalMXN = 200;
+        new FIN_CtrlScheduledPaymentManager().InsertSpecialDebt(debts, 7, periodId, "Parcial");
+        var aggregator = new EventAggregatorHelper();
+        aggregator.Publish(new EventComms { Reload = true, To = "CtrlScheduledPaymentViewModel", Message = "ReloadCtrl" });
+        aggregator.Publish("ReloadSave");
+
+        Assert.Equal(300, Assert.Single(debtsVm.Debts).PendingMXN);
+        Assert.Equal(200, Assert.Single(paymentsVm.Payments).TotalMXN);
+
+        var newPeriod = NewPeriod(walletId);
+        DbHelper.Execute("UPDATE FIN_PeriodPayment SET IsActual = @no WHERE PeriodPayment_ID = @periodId", new { no = false, periodId });
+        aggregator.Publish(new EventComms { Reload = true, To = "DebtViewModel", Message = "PeriodLoad" });
+        Assert.Equal((newPeriod, newPeriod), (debtsVm.Period.PeriodPayment_ID, paymentsVm.Period.PeriodPayment_ID));
+        Assert.Empty(paymentsVm.Payments);
+    }
+
+    [Fact]
+    public void CustomerDebtViewModel_SearchesSortsAndPagesTheCompanyReceivables()
+    {
+        var tag = Guid.NewGuid().ToString("N");
+        DbHelper.Execute("INSERT INTO CONTPAQ_CustomerDocument (Report_ID, ServiceType, Pending) VALUES (15, @a, 10), (15, @b, 5), (16, @c, 5)",
+            new { a = tag + "-a", b = tag + "-b", c = tag + "-c" });
+        var vm = new CustomerDebtViewModel(NewWallet("Cartera nacional", 3), 7);
+
+        vm.SearchText = tag;
+        vm.PageSize = 1;
+        vm.SortProducts("SERVICETYPE", System.ComponentModel.ListSortDirection.Descending);
+
+        Assert.Equal(2, vm.TotalPages);
+        Assert.Equal(tag + "-b", Assert.Single(vm.Customers).SERVICETYPE);
+        vm.GoToNextPageCommand.Execute(null);
+        Assert.Equal(tag + "-a", Assert.Single(vm.Customers).SERVICETYPE);
+    }
+
+    [Fact]
+    public void XmlViewModel_ListsUploadedInvoicesOnly()
+    {
+        var uuid = Guid.NewGuid().ToString();
+        var xmlManager = new FIN_XmlManager();
+        xmlManager.Insert(new Xml { UUID = uuid, Folio = "G1", Moneda = "MXN", TotalMXN = 10 });
+        Assert.True(xmlManager.Success, xmlManager.Message);
+        NewDebt(NewWallet(), "G2", 10);
+
+        var vm = new XmlViewModel();
+
+        Assert.Equal("G1", Assert.Single(vm.Facturas, x => x.UUID == uuid).Folio);
+        Assert.DoesNotContain(vm.Facturas, x => x.Folio == "G2");
     }
 }

@@ -4,6 +4,7 @@ namespace Logic.Models.Finance
     {
         public int Wallet_ID { get; set; }
         public string Name { get; set; }
+        public int Id_Empresa { get; set; }
         public string Empresa { get; set; }
         public string MainPhoto { get; set; }
     }
