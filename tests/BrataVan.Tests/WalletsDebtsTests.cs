@@ -153,6 +153,7 @@ public class WalletsDebtsTests
         Assert.Equal((providersId, 0, 0), (vm.ProvidersWalletId, vm.ProjectsWalletId, vm.FruitWalletId));
         Assert.Equal(new[] { 60.0, 0, 40, 0 }, vm.ProvidersChart.Select(s => ((IEnumerable<double>)s.Values).Single()));
         Assert.Empty(vm.FruitChart);
+        Assert.Equal(new[] { 40.0, 60, 0, 0 }, vm.HistoryDebtChart.Select(s => ((IEnumerable<double>)s.Values).Single()));
         Assert.Equal("E1", Assert.Single(vm.ScheduledPayments).Folio);
     }
 

@@ -10,8 +10,9 @@ namespace BrataVan.ViewModel.Finance;
 
 /// <summary>
 /// The wallets of a company for FIN_FrmWallets: the list, the wallet behind each group's buttons
-/// (Proveedores, Proyectos, Fruta), a chart per group with the wallet's current debt and the
-/// payments scheduled in its current period, and the customers' receivables.
+/// (Proveedores, Proyectos, Fruta), the company's payments and debt chart, a chart per group with
+/// the wallet's current debt and the payments scheduled in its current period, and the customers'
+/// receivables.
 /// </summary>
 public class WalletViewModel
 {
@@ -23,6 +24,8 @@ public class WalletViewModel
     public int ProvidersWalletId { get; set; }
     public int ProjectsWalletId { get; set; }
     public int FruitWalletId { get; set; }
+    public SeriesCollection HistoryDebtChart { get; set; }
+    public List<string> HistoryDebtLabels { get; set; }
     public SeriesCollection ProvidersChart { get; set; }
     public SeriesCollection ProjectsChart { get; set; }
     public SeriesCollection FruitChart { get; set; }
@@ -40,6 +43,7 @@ public class WalletViewModel
         ProvidersWalletId = WalletId("Cartera proveedores");
         ProjectsWalletId = WalletId("Cartera proyectos");
         FruitWalletId = WalletId("Cartera fruta");
+        CreateHistoryChart(idCompany);
         ProvidersChart = CreateChart(ProvidersWalletId);
         ProjectsChart = CreateChart(ProjectsWalletId);
         FruitChart = CreateChart(FruitWalletId);
@@ -51,6 +55,27 @@ public class WalletViewModel
     private int WalletId(string name)
     {
         return Wallets.FirstOrDefault(w => w.Name.Equals(name, StringComparison.OrdinalIgnoreCase))?.Wallet_ID ?? 0;
+    }
+
+    /// <summary>
+    /// The company's chart as CompanyViewModel builds it: the weekly payments as lines and the
+    /// current debt as a column on the last week.
+    /// </summary>
+    private void CreateHistoryChart(int idCompany)
+    {
+        var companyManager = new FIN_CompanyManager();
+        var payments = companyManager.GetPayments().Where(c => c.Id_Empresa == idCompany).ToList();
+        var debt = companyManager.GetActualDebt().FirstOrDefault(c => c.Id_Empresa == idCompany);
+        HistoryDebtLabels = payments.Select(c => $"Semana {c.WeekNumber}").ToList();
+        var zeros = payments.Skip(1).Select(c => 0.0);
+
+        HistoryDebtChart = new SeriesCollection
+        {
+            new LineSeries { Title = "Pagos MXN", Values = new ChartValues<double>(payments.Select(c => c.TotalMXN)) },
+            new ColumnSeries { Title = "Deuda actual MXN", Values = new ChartValues<double>(zeros.Append(debt?.TotalMXN ?? 0)) },
+            new LineSeries { Title = "Pagos USD", Values = new ChartValues<double>(payments.Select(c => c.TotalUSD)) },
+            new ColumnSeries { Title = "Deuda actual USD", Values = new ChartValues<double>(zeros.Append(debt?.TotalUSD ?? 0)) },
+        };
     }
 
     /// <summary>
