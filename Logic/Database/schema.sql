@@ -128,3 +128,130 @@ CREATE TABLE FIN_CtrlScheduledPayment (
 
 INSERT INTO FIN_Company (Id_Empresa, Name) VALUES
     (1, 'Agro-Mich'), (2, 'TRM'), (3, 'Villita'), (4, 'Empacadora'), (7, 'Agro-Jal');
+
+-- Issue 5: acopio (determinaciones de fruta, lotes, incidencias, bonificaciones, archivos, órdenes de trámite)
+
+-- Determinación de pago de fruta de una cartera; Xml_Id es la factura del beneficiario y Ruta_Expediente su carpeta
+CREATE TABLE FIN_CtrlLotesDebt (
+    CtrlLotesDebt_Id serial PRIMARY KEY,
+    Wallet_ID int NOT NULL REFERENCES FIN_Wallet (Wallet_ID),
+    Xml_Id int REFERENCES FIN_Xml (Xml_Id),
+    Fecha date NOT NULL,
+    Description varchar(1000),
+    TotalPagar numeric(18,2) NOT NULL DEFAULT 0,
+    TotalPagarDescuento numeric(18,2) NOT NULL DEFAULT 0,
+    Ruta_Expediente varchar(300)
+);
+
+-- Lotes (paletizados) de una determinación con sus pesadas, descuentos e importes
+CREATE TABLE Costo_General (
+    Id_Costo serial PRIMARY KEY,
+    CtrlLotesDebt_Id int NOT NULL REFERENCES FIN_CtrlLotesDebt (CtrlLotesDebt_Id),
+    Id_Palletizado int NOT NULL,
+    Fecha date NOT NULL,
+    Productor varchar(300),
+    Huerto varchar(300),
+    Acopio varchar(100),
+    Pesada1 numeric(18,2) NOT NULL DEFAULT 0,
+    Pesada2 numeric(18,2) NOT NULL DEFAULT 0,
+    Pesada3 numeric(18,2) NOT NULL DEFAULT 0,
+    KgDese numeric(18,2) NOT NULL DEFAULT 0,
+    KgDesh numeric(18,2) NOT NULL DEFAULT 0,
+    KgGolp numeric(18,2) NOT NULL DEFAULT 0,
+    KgMarc numeric(18,2) NOT NULL DEFAULT 0,
+    KgMues numeric(18,2) NOT NULL DEFAULT 0,
+    DiscountTrash numeric(18,2) NOT NULL DEFAULT 0,
+    TotalPagarImporteMX numeric(18,2) NOT NULL DEFAULT 0,
+    TotalPagar numeric(18,2) NOT NULL DEFAULT 0
+);
+
+-- Incidencias (ajustes) de un lote dentro de una determinación
+CREATE TABLE Costos_AjustesDeterminacion (
+    Id_Descuento serial PRIMARY KEY,
+    Id_Determinacion int NOT NULL REFERENCES FIN_CtrlLotesDebt (CtrlLotesDebt_Id),
+    Lote int NOT NULL,
+    Descripcion varchar(200) NOT NULL,
+    Comentario varchar(1000),
+    Importe numeric(18,2) NOT NULL DEFAULT 0
+);
+
+-- Bonificaciones de un lote (Descripcion es un nombre de ACO_CatalogoBonificaciones)
+CREATE TABLE ACO_BonificacionesLote (
+    Id_BonificacionLote serial PRIMARY KEY,
+    Id_Palletizado int NOT NULL,
+    Descripcion varchar(200) NOT NULL,
+    Kilos numeric(18,2) NOT NULL DEFAULT 0,
+    Precio numeric(18,4) NOT NULL DEFAULT 0
+);
+
+-- Archivos que el productor (beneficiario) sube para su determinación
+CREATE TABLE ACO_ArchivosDeterminacion (
+    Id_Archivo serial PRIMARY KEY,
+    Id_Determinacion int NOT NULL REFERENCES FIN_CtrlLotesDebt (CtrlLotesDebt_Id),
+    Provider_ID int REFERENCES UTIL_Provider (Provider_ID),
+    Ruta_Archivo varchar(300) NOT NULL,
+    Tipo_Archivo varchar(20) NOT NULL,
+    Nombre_Archivo varchar(300) NOT NULL,
+    Validacion varchar(50)
+);
+
+-- Archivos extra del expediente de una determinación (nombre sin extensión; Tipo con su punto)
+CREATE TABLE ACO_ArchivosExpediente (
+    Id_ArchivoExpediente serial PRIMARY KEY,
+    Id_Determinacion int NOT NULL REFERENCES FIN_CtrlLotesDebt (CtrlLotesDebt_Id),
+    Nombre_Archivo varchar(300) NOT NULL,
+    Tipo varchar(20) NOT NULL,
+    IdUserCreated int,
+    DateCreated timestamp
+);
+
+-- Conceptos comerciales de proveedores cargados a los lotes
+CREATE TABLE ACO_ConceptosComerciales (
+    Id_Concepto serial PRIMARY KEY,
+    Codigo_Proveedor varchar(30) NOT NULL,
+    Nombre varchar(300) NOT NULL,
+    Fecha date NOT NULL,
+    Lote int NOT NULL,
+    Concepto varchar(300) NOT NULL,
+    Saldo_Documento numeric(18,2) NOT NULL DEFAULT 0,
+    PrecioKilo numeric(18,4) NOT NULL DEFAULT 0,
+    KilosTotales numeric(18,2) NOT NULL DEFAULT 0
+);
+
+-- Órdenes de trámite que los productores piden desde la web para un folio de corte, con su archivo (ticket)
+CREATE TABLE ACO_FolioTramite (
+    Id_FolioTramite serial PRIMARY KEY,
+    Folio int NOT NULL,
+    Id_Usuario int NOT NULL,
+    Nombre varchar(300) NOT NULL,
+    Telefono_Usuario varchar(20),
+    Fecha timestamp NOT NULL,
+    Estatus varchar(50) NOT NULL,
+    IsAprobado int NOT NULL DEFAULT 0,
+    Folio_Aprobado int,
+    Ruta_Archivo varchar(300),
+    Nombre_Archivo varchar(300)
+);
+
+-- Corridas (lotes) de un folio de corte; Folio_Aprobado es el folio que les da la aprobación
+CREATE TABLE ACO_Corridas (
+    Id_Corrida serial PRIMARY KEY,
+    FolioCorte int NOT NULL,
+    Fecha_Corte date NOT NULL,
+    Nombre_Productor varchar(300),
+    Nombre_Huerto varchar(300),
+    Registro_Huerto varchar(50),
+    Id_Palletizado int NOT NULL,
+    Fecha_Lote_Corrida timestamp NOT NULL,
+    Folio_Aprobado int
+);
+
+-- Cola de SMS a productores (Status 0 = en cola)
+CREATE TABLE Notify_SmsPagoProductores (
+    Id_Notify serial PRIMARY KEY,
+    Id_Usuario int NOT NULL,
+    Message varchar(500) NOT NULL,
+    Phone_Dest varchar(20),
+    Status int NOT NULL DEFAULT 0,
+    DateCreated timestamp
+);
