@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using BrataVan.Helpers;
+using BrataVan.ViewModel.Finance;
 using Logic.Managers;
 using Logic.Managers.Produccion;
 using Logic.Models;
@@ -71,6 +72,7 @@ namespace BrataVan.Pages {
         }
 
         private void btnSearch_Click(object sender, RoutedEventArgs e) {
+            (DataContext as CtrlLotesDebtViewModel)?.Search();
         }
     }
 }

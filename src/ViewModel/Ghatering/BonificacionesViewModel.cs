@@ -6,7 +6,6 @@ using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Windows;
-using Logic.Helpers;
 using Logic.Managers.Acopio;
 using Microsoft.Win32;
 using View.Ghatering;

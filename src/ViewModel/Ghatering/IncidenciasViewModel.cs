@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
-using Logic.Helpers;
 using Logic.Managers.Acopio;
 using Microsoft.Win32;
 using View.Ghatering;
