@@ -13,10 +13,10 @@ namespace Logic.Managers
             {
                 var table = DbHelper.GetTable(
                     @"SELECT CtrlLotesDebt_Id, TotalPagar, TotalPagarDescuento, Description FROM FIN_CtrlLotesDebt
-                      WHERE Wallet_ID = @walletId AND Fecha >= @dateFrom AND Fecha <= @dateTo
+                      WHERE Wallet_ID = @walletId AND Fecha >= @dateFrom AND Fecha < @dateTo
                         AND LOWER(COALESCE(Description, '')) LIKE @search
                       ORDER BY Fecha, CtrlLotesDebt_Id",
-                    new { walletId, dateFrom = dateFrom.Date, dateTo = dateTo.Date, search = "%" + (search ?? "").ToLower() + "%" });
+                    new { walletId, dateFrom = dateFrom.Date, dateTo = dateTo.Date.AddDays(1), search = "%" + (search ?? "").ToLower() + "%" });
                 DataList = table.AsEnumerable().Select(row => new CtrlLotesDebt
                 {
                     CtrlLotesDebt_Id = Convert.ToInt32(row["CtrlLotesDebt_Id"]),
