@@ -166,12 +166,12 @@ public class GatheringTests
 
         int newFolio = manager.UpdateLotesTable(folio);
         manager.ApproveFolio(id, newFolio);
-        new ACO_WebNotificationsManager().Insert(new Notify_SmsPagoProductores { Id_Usuario = 9, Message = "Aprobado", Phone_Dest = "4431234567", Status = 0 });
+        new ACO_WebNotificationsManager().Insert(new Notify_SmsPagoProductores { Id_Usuario = 9, Message = "Aprobado", Phone_Dest = folio.ToString(), Status = 0 });
 
         Assert.Equal(newFolio, DbHelper.Scalar("SELECT Folio_Aprobado FROM ACO_Corridas WHERE FolioCorte = @folio", new { folio }));
         Assert.Equal(0, manager.GetOrdenTramite(DateTime.Today, DateTime.Today, nombre, false).Rows.Count);
         Assert.Equal(1, manager.GetOrdenTramite(DateTime.Today, DateTime.Today, folio.ToString(), true).Rows.Count);
-        Assert.Equal(0, DbHelper.Scalar("SELECT Status FROM Notify_SmsPagoProductores WHERE Id_Usuario = 9 AND Phone_Dest = '4431234567' ORDER BY Id_Notify DESC LIMIT 1"));
+        Assert.Equal(0, DbHelper.Scalar("SELECT Status FROM Notify_SmsPagoProductores WHERE Phone_Dest = @phone", new { phone = folio.ToString() }));
         Assert.True(manager.DeleteOrdenTramite(id));
         Assert.False(manager.DeleteOrdenTramite(id));
     }
