@@ -1,0 +1,43 @@
+using BrataVan.Views.Contraloria;
+using BrataVan.Views.Gathering;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace BrataVan.Pages
+{
+    public partial class UTIL_PageSideMenu : Page
+    {
+        private readonly int _IdUsuario;
+
+        public UTIL_PageSideMenu(int idUsuario)
+        {
+            InitializeComponent();
+            _IdUsuario = idUsuario;
+        }
+
+        private void Menu_Click(object sender, RoutedEventArgs e)
+        {
+            switch (((Button)sender).Tag.ToString())
+            {
+                case "1":
+                    new FIN_FrmCompanies(_IdUsuario).Show();
+                    break;
+                case "2":
+                    new FrmMainBudget(_IdUsuario, 1);
+                    break;
+                case "3":
+                    new FrmMainBudget(_IdUsuario, 2);
+                    break;
+                case "4":
+                    new FrmMainBudget(_IdUsuario, 3);
+                    break;
+                case "5":
+                    new CTRA_FrmDepartmentBudget().Show();
+                    break;
+                case "6":
+                    new ACO_FrmDownloadDeterminations().Show();
+                    break;
+            }
+        }
+    }
+}
