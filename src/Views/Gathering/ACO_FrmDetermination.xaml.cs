@@ -50,6 +50,7 @@ namespace BrataVan.Views.Gathering
 
         private void RefreshButton_Click(object sender, RoutedEventArgs e)
         {
+            MainWindow_Loaded(sender, e);
         }
     }
 }
