@@ -1,0 +1,37 @@
+using BrataVan.Helpers;
+using Logic.Managers.Auth;
+using System.Windows;
+using System.Windows.Input;
+using MessageBox = HandyControl.Controls.MessageBox;
+
+namespace BrataVan.ViewModel.Auth;
+
+public class LoginViewModel
+{
+    public string UserName { get; set; }
+    public string Password { get; set; }
+    public bool RememberMe { get; set; }
+    public ICommand LoginCommand { get; }
+
+    public LoginViewModel()
+    {
+        LoginCommand = new RelayCommandHelper(Login);
+    }
+
+    private void Login()
+    {
+        var user = new AUT_UserManager().Login(UserName, Password);
+        if (user == null)
+        {
+            MessageBox.Show("Usuario o contraseña incorrectos.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            return;
+        }
+
+        /*GUARDA 'RECORDARME' EN 'AJUSTES'*/
+        Properties.Settings.Default.Password = RememberMe ? Password : string.Empty;
+        Properties.Settings.Default.RememberMe = RememberMe;
+        Properties.Settings.Default.Save();
+
+        new FrmHome(user.Id_User, user.EnableFinances, user.EnableShopping, user.EnableBudgets, user.IsSuperUser, UserName, Password).Show();
+    }
+}
