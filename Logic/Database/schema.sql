@@ -128,3 +128,84 @@ CREATE TABLE FIN_CtrlScheduledPayment (
 
 INSERT INTO FIN_Company (Id_Empresa, Name) VALUES
     (1, 'Agro-Mich'), (2, 'TRM'), (3, 'Villita'), (4, 'Empacadora'), (7, 'Agro-Jal');
+
+-- Issue 6: presupuestos (contraloría)
+CREATE TABLE CTRA_BusinessUnit (
+    IdBusinessUnit serial PRIMARY KEY,
+    Name varchar(100) NOT NULL
+);
+
+-- Catálogo de cuentas: TypeAccount 1 maestra, 2 de mayor, 3 subcuenta; IdParentBudgetAccount 0 en el primer nivel
+CREATE TABLE CTRA_BudgetAccount (
+    IdBudgetAccount serial PRIMARY KEY,
+    TypeAccount int NOT NULL,
+    IdParentBudgetAccount int NOT NULL DEFAULT 0,
+    Code varchar(50),
+    Name varchar(200) NOT NULL,
+    Description varchar(500),
+    Active int NOT NULL DEFAULT 1
+);
+
+-- Segmentos (departamentos) de cada unidad de negocio
+CREATE TABLE CTRA_Segment (
+    IdSegment serial PRIMARY KEY,
+    IdBusinessUnit int NOT NULL REFERENCES CTRA_BusinessUnit (IdBusinessUnit),
+    Code varchar(50),
+    Name varchar(200) NOT NULL
+);
+
+-- Presupuesto por cuenta de mayor, segmento, año y mes
+CREATE TABLE CTRA_BudgetAmount (
+    IdBudgetAmount serial PRIMARY KEY,
+    IdBudgetAccount int NOT NULL REFERENCES CTRA_BudgetAccount (IdBudgetAccount),
+    IdSegment int NOT NULL REFERENCES CTRA_Segment (IdSegment),
+    Anio int NOT NULL,
+    Mes int NOT NULL,
+    Importe numeric(18,2) NOT NULL DEFAULT 0
+);
+
+-- Movimientos ejercidos por cuenta de mayor y segmento
+CREATE TABLE CTRA_BudgetMovement (
+    IdBudgetMovement serial PRIMARY KEY,
+    IdBudgetAccount int NOT NULL REFERENCES CTRA_BudgetAccount (IdBudgetAccount),
+    IdSegment int NOT NULL REFERENCES CTRA_Segment (IdSegment),
+    Anio int NOT NULL,
+    Mes int NOT NULL,
+    Fecha date NOT NULL,
+    Concepto varchar(300),
+    Importe numeric(18,2) NOT NULL DEFAULT 0
+);
+
+-- Notas de un renglón del avance: Id1..Id3 son los ids de cada nivel en el orden del ranking (0 si no aplica)
+CREATE TABLE CTRA_BudgetNote (
+    IdBudgetNote serial PRIMARY KEY,
+    Id1 int NOT NULL DEFAULT 0,
+    Id2 int NOT NULL DEFAULT 0,
+    Id3 int NOT NULL DEFAULT 0,
+    Nota varchar(1000),
+    Prioridad int NOT NULL DEFAULT 0,
+    Fecha timestamp NOT NULL
+);
+
+-- Cuentas presupuestadas por autorizar
+CREATE TABLE CTRA_BudgetedAccount (
+    IdBudgetedAccount serial PRIMARY KEY,
+    IdBudgetAccount int NOT NULL REFERENCES CTRA_BudgetAccount (IdBudgetAccount),
+    IdSegment int NOT NULL REFERENCES CTRA_Segment (IdSegment),
+    Anio int NOT NULL,
+    Mes int NOT NULL,
+    Importe numeric(18,2) NOT NULL DEFAULT 0,
+    ImporteAutorizado numeric(18,2) NOT NULL DEFAULT 0,
+    Autorizado int NOT NULL DEFAULT 0,
+    IdUsuarioAutoriza int,
+    FechaAutorizacion timestamp
+);
+
+-- Bitácora de presupuestos
+CREATE TABLE CTRA_BudgetLog (
+    IdBudgetLog serial PRIMARY KEY,
+    IdUsuario int NOT NULL,
+    Fecha timestamp NOT NULL,
+    Accion varchar(100) NOT NULL,
+    Detalle varchar(500)
+);
