@@ -94,8 +94,9 @@ namespace BrataVan.ViewModel.Contraloria
         /// <summary>Movimientos ejercidos del renglón expandido en el nivel 3.</summary>
         public void SeedDetailsData((List<int> periods, int yearInit, int yearEnd, int idAccount, int idBudgetAccountM, int idSegment) args, int level)
         {
-            DataTable movements = budgetManager.GetMovements(args.yearInit, args.yearEnd, args.idAccount, args.idBudgetAccountM, args.idSegment, IdUnidadNegocio)
-                ?? throw new InvalidOperationException(budgetManager.Message);
+            var manager = new CTRA_BudgetManager();
+            DataTable movements = manager.GetMovements(args.yearInit, args.yearEnd, args.idAccount, args.idBudgetAccountM, args.idSegment, IdUnidadNegocio)
+                ?? throw new InvalidOperationException(manager.Message);
             DataTable details = movements.Clone();
             foreach (DataRow row in movements.Rows)
                 if (args.periods.Contains(Convert.ToInt32(row["Mes"])))
@@ -199,8 +200,9 @@ namespace BrataVan.ViewModel.Contraloria
         /// </summary>
         DataTable BuildTable(int grouping, int tableLevel, List<int> periods, int yearInit, int yearEnd, int idAccount, int idBudgetAccountM, int idSegment)
         {
-            DataTable data = budgetManager.GetBudgetAdvance(grouping, yearInit, yearEnd, idAccount, idBudgetAccountM, idSegment, IdUnidadNegocio)
-                ?? throw new InvalidOperationException(budgetManager.Message);
+            var manager = new CTRA_BudgetManager();
+            DataTable data = manager.GetBudgetAdvance(grouping, yearInit, yearEnd, idAccount, idBudgetAccountM, idSegment, IdUnidadNegocio)
+                ?? throw new InvalidOperationException(manager.Message);
 
             var table = new DataTable();
             table.Columns.Add("Codigo", typeof(string));
@@ -220,9 +222,7 @@ namespace BrataVan.ViewModel.Contraloria
             var rows = data.AsEnumerable().Where(r => periods.Contains(Convert.ToInt32(r["Mes"]))).ToList();
             if (rows.Count == 0)
             {
-                DataRow empty = table.NewRow();
-                empty[0] = "Sin registros";
-                table.Rows.Add(empty);
+                AddClosingRow(table, "Sin registros", "", rows, yearInit, yearEnd);
                 return table;
             }
 
@@ -239,22 +239,28 @@ namespace BrataVan.ViewModel.Contraloria
                 for (int i = 0; i < tableLevel - 1; i++)
                     noteIds[i] = parentIds[RankedItems[i]];
                 noteIds[tableLevel - 1] = group.Key;
-                row["TieneNota"] = budgetManager.GetPriority(noteIds);
+                row["TieneNota"] = manager.GetPriority(noteIds);
                 row["StylesEnabled"] = true;
                 SetAmounts(row, group, yearInit, yearEnd);
                 table.Rows.Add(row);
             }
 
-            DataRow total = table.NewRow();
-            total[0] = "";
-            total[1] = "TOTAL";
-            total["IdBudgetAccount"] = 0;
-            total["id_departamento"] = 0;
-            total["TieneNota"] = 0;
-            total["StylesEnabled"] = false;
-            SetAmounts(total, rows, yearInit, yearEnd);
-            table.Rows.Add(total);
+            AddClosingRow(table, "", "TOTAL", rows, yearInit, yearEnd);
             return table;
+        }
+
+        /// <summary>Renglón TOTAL o "Sin registros": ids en 0, sin nota ni estilos, con la suma de source.</summary>
+        static void AddClosingRow(DataTable table, string codigo, string nombre, List<DataRow> source, int yearInit, int yearEnd)
+        {
+            DataRow row = table.NewRow();
+            row[0] = codigo;
+            row[1] = nombre;
+            row["IdBudgetAccount"] = 0;
+            row["id_departamento"] = 0;
+            row["TieneNota"] = 0;
+            row["StylesEnabled"] = false;
+            SetAmounts(row, source, yearInit, yearEnd);
+            table.Rows.Add(row);
         }
 
         static void SetAmounts(DataRow row, IEnumerable<DataRow> source, int yearInit, int yearEnd)
