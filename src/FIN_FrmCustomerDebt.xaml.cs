@@ -6,6 +6,7 @@ using BrataVan.ViewModel.Finance;
 using BrataVan.Pages;
 using BrataVan.ViewModel;
 using BrataVan.ViewModel.Ghatering;
+using Logic.Models.CONTPAQ;
 
 namespace BrataVan;
 /// <summary>
@@ -80,6 +81,12 @@ public partial class FIN_FrmCustomerDebt : Window
 
     private void btnDetailsCustomer_Click(object sender, RoutedEventArgs e)
     {
-       
+        if (dgClientes.SelectedItem is not ClientDebt client) return;
+        FIN_FrmCustomerDebtDetails details = new FIN_FrmCustomerDebtDetails();
+        details._IdUsuario = _IdUsuario;
+        details._WalletID = _WalletID;
+        details._IdCompany = _IdCompany;
+        details._IdDocumento = client.IdDocumento;
+        details.Show();
     }
 }

@@ -152,6 +152,15 @@ namespace BrataVan
             window.Show();
         }
 
+        private void btnCostoGeneral_Click(object sender, RoutedEventArgs e)
+        {
+            FIN_FrmCostoGeneral window = new();
+            window._IdCompany = _IdCompany;
+            window._WalletID = Convert.ToInt32(((Button)sender).Tag);
+            window._IdUsuario = _IdUsuario;
+            window.Show();
+        }
+
         #endregion Events
 
         private void Window_Loaded(object sender, RoutedEventArgs e)

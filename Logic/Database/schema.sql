@@ -245,6 +245,7 @@ CREATE TABLE CONTPAQ_CustomerDocument (
     Report_ID int NOT NULL,
     CustomerName varchar(300),
     ServiceType varchar(100),
+    International boolean NOT NULL DEFAULT false,
     Pending numeric(18,2) NOT NULL DEFAULT 0
 );
 

@@ -1,4 +1,5 @@
 // Stand-in for LiveCharts.Wpf 0.9 (not served by the package registry): only the types BrataVan uses; the chart draws nothing.
+using System.Windows;
 using System.Windows.Controls;
 
 namespace LiveCharts.Wpf;
@@ -15,4 +16,14 @@ public class ColumnSeries : ISeriesView
     public string Title { get; set; }
 }
 
-public class CartesianChart : Control { }
+public class CartesianChart : Control
+{
+    public static readonly DependencyProperty SeriesProperty =
+        DependencyProperty.Register(nameof(Series), typeof(SeriesCollection), typeof(CartesianChart));
+
+    public SeriesCollection Series
+    {
+        get => (SeriesCollection)GetValue(SeriesProperty);
+        set => SetValue(SeriesProperty, value);
+    }
+}

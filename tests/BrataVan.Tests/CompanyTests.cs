@@ -42,15 +42,19 @@ public class CompanyTests
     }
 
     [Fact]
-    public void CustomerManager_GivesServiceTypesStillPendingInTheSet()
+    public void CustomerManager_GivesDocumentsStillPendingInTheSet()
     {
         var open = "Flete " + Guid.NewGuid();
         var paid = "Maniobra " + Guid.NewGuid();
-        DbHelper.Execute("INSERT INTO CONTPAQ_CustomerDocument (Report_ID, ServiceType, Pending) VALUES (11, @open, 10), (11, @open, 5), (11, @paid, 0), (12, @paid, 7)",
-            new { open, paid });
+        var foreign = "Exportación " + Guid.NewGuid();
+        DbHelper.Execute("INSERT INTO CONTPAQ_CustomerDocument (Report_ID, ServiceType, Pending, International) VALUES (11, @open, 10, @no), (11, @open, 5, @no), (11, @paid, 0, @no), (12, @paid, 7, @no), (11, @foreign, 4, @yes)",
+            new { open, paid, foreign, no = false, yes = true });
 
-        var types = new Contpaq_CustomerManager().GetCustomerIncomeDebt(11, false, 17.5).Select(c => c.SERVICETYPE).ToList();
-        Assert.Single(types, t => t == open);
+        var manager = new Contpaq_CustomerManager();
+        var types = manager.GetCustomerIncomeDebt(11, false, 17.5).Select(c => c.SERVICETYPE).ToList();
+        Assert.Equal(2, types.Count(t => t == open));
         Assert.DoesNotContain(paid, types);
+        Assert.DoesNotContain(foreign, types);
+        Assert.Contains(foreign, manager.GetCustomerIncomeDebt(11, true, 17.5).Select(c => c.SERVICETYPE));
     }
 }

@@ -24,7 +24,6 @@ namespace BrataVan.ViewModel.Contraloria
 
         public int _IdUsuario { get; set; }
         public ObservableCollection<string> RankedItems { get; } = new ObservableCollection<string> { "Cuentas maestras", "Cuentas de mayor", "Segmentos" };
-        public List<int> Months { get; } = Enumerable.Range(1, 12).ToList();
         /// <summary>Meses que suman las consultas.</summary>
         public List<int> Periods { get; set; } = Enumerable.Range(1, DateTime.Today.Month).ToList();
 
@@ -62,7 +61,7 @@ namespace BrataVan.ViewModel.Contraloria
         /// <summary>Año completo: toma los doce meses para la siguiente carga.</summary>
         public bool GetSelectedMoths()
         {
-            Periods = Months.ToList();
+            Periods = Enumerable.Range(1, 12).ToList();
             allYear = true;
             return Periods.Count > 0;
         }

@@ -25,7 +25,6 @@ public class WalletViewModel
     public int ProjectsWalletId { get; set; }
     public int FruitWalletId { get; set; }
     public SeriesCollection HistoryDebtChart { get; set; }
-    public List<string> HistoryDebtLabels { get; set; }
     public SeriesCollection ProvidersChart { get; set; }
     public SeriesCollection ProjectsChart { get; set; }
     public SeriesCollection FruitChart { get; set; }
@@ -66,7 +65,6 @@ public class WalletViewModel
         var companyManager = new FIN_CompanyManager();
         var payments = companyManager.GetPayments().Where(c => c.Id_Empresa == idCompany).ToList();
         var debt = companyManager.GetActualDebt().FirstOrDefault(c => c.Id_Empresa == idCompany);
-        HistoryDebtLabels = payments.Select(c => $"Semana {c.WeekNumber}").ToList();
         var zeros = payments.Skip(1).Select(c => 0.0);
 
         HistoryDebtChart = new SeriesCollection

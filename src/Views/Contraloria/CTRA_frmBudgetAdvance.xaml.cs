@@ -48,6 +48,7 @@ namespace BrataVan.Views.Contraloria
         public CTRA_FrmBudgetAdvance(int idUsuario)
         {
             InitializeComponent();
+            cboMonths.ItemsSource = Meses;
             _IdUsuario = idUsuario;
 
             // Without the filter permission, the company filter, the ranking card and the period
