@@ -455,3 +455,6 @@ CREATE TABLE CTRA_BudgetLog (
     Accion varchar(100) NOT NULL,
     Detalle varchar(500)
 );
+
+-- Workbooks: las carteras 1 y 2 llevan logotipo en su hoja de pagos (archivo junto al ejecutable)
+UPDATE FIN_Wallet SET MainPhoto = 'logotipo.png' WHERE Wallet_ID IN (1, 2);
