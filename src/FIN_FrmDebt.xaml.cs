@@ -3,6 +3,7 @@ using BrataVan.ViewModel.Finance;
 using BrataVan.Views.Shopping;
 using Logic.Models;
 using System.Windows;
+using MessageBox = HandyControl.Controls.MessageBox;
 
 namespace BrataVan;
 /// <summary>
@@ -73,11 +74,21 @@ public partial class FIN_FrmDebt : Window
 
     private void btnSaldos_Click(object sender, RoutedEventArgs e)
     {
+        if (_debtViewModel.Period == null)
+        {
+            MessageBox.Show("La cartera no tiene un periodo de pago actual.", "Información", MessageBoxButton.OK, MessageBoxImage.Information);
+            return;
+        }
         ExcelFlujoEfectivoHelper.ExportSaldosExcel(_debtViewModel.Debts.ToList(), _paymentViewModel.Payments.ToList(), _debtViewModel.Wallet, _debtViewModel.Period);
     }
 
     private void btnPagos_Click(object sender, RoutedEventArgs e)
     {
+        if (_paymentViewModel.Period == null)
+        {
+            MessageBox.Show("La cartera no tiene un periodo de pago actual.", "Información", MessageBoxButton.OK, MessageBoxImage.Information);
+            return;
+        }
         ExcelFlujoEfectivoHelper.ExportPagosExcel(_paymentViewModel.Payments.ToList(), _paymentViewModel.Period, _debtViewModel.Wallet);
     }
 }

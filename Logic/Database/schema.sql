@@ -130,8 +130,8 @@ INSERT INTO FIN_Company (Id_Empresa, Name) VALUES
     (1, 'Agro-Mich'), (2, 'TRM'), (3, 'Villita'), (4, 'Empacadora'), (7, 'Agro-Jal');
 
 -- Issue 4: carteras 1 y 2 (el par de los libros de saldos y pagos), requisiciones y prorrateo de facturas
-INSERT INTO FIN_Wallet (Wallet_ID, Name, Id_Empresa) VALUES
-    (1, 'Cartera proveedores', 1), (2, 'Proveedores Pago', 1);
+INSERT INTO FIN_Wallet (Wallet_ID, Name, Id_Empresa, MainPhoto) VALUES
+    (1, 'Cartera proveedores', 1, 'logotipo.png'), (2, 'Proveedores Pago', 1, 'logotipo.png');
 SELECT setval(pg_get_serial_sequence('fin_wallet', 'wallet_id'), (SELECT MAX(Wallet_ID) FROM FIN_Wallet));
 
 -- Compras (ComprasConnection): requisiciones, sus partidas y la lista de compra que factura cada Xml_Id
@@ -456,6 +456,3 @@ CREATE TABLE CTRA_BudgetLog (
     Accion varchar(100) NOT NULL,
     Detalle varchar(500)
 );
-
--- Workbooks: las carteras 1 y 2 llevan logotipo en su hoja de pagos (archivo junto al ejecutable)
-UPDATE FIN_Wallet SET MainPhoto = 'logotipo.png' WHERE Wallet_ID IN (1, 2);

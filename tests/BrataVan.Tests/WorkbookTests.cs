@@ -57,9 +57,6 @@ public class WorkbookTests
         return folio;
     }
 
-    // The logo of the payment sheets (wallets' MainPhoto), beside the executable.
-    static WorkbookTests() => File.WriteAllBytes(Path.Combine(AppContext.BaseDirectory, "logotipo.png"), Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
-
     [Fact]
     public void ExportCashFlow_WritesTheLiquidityWorkbook()
     {
