@@ -3,7 +3,6 @@
 # creates the role and the database from Logic/Database/schema.sql, then runs dotnet test.
 set -euo pipefail
 cd "$(dirname "$0")/.."
-db="${PGDATABASE:-bratavan}"
 
 missing=()
 for pkg in postgresql libgdiplus python3-pyftpdlib poppler-utils libreoffice-calc-nogui; do
@@ -26,12 +25,9 @@ DO \$\$ BEGIN
     CREATE ROLE bratavan LOGIN PASSWORD 'bratavan';
   END IF;
 END \$\$;
-DROP DATABASE IF EXISTS $db;
-CREATE DATABASE $db OWNER bratavan;
+DROP DATABASE IF EXISTS bratavan;
+CREATE DATABASE bratavan OWNER bratavan;
 SQL
-PGPASSWORD=bratavan psql -q -v ON_ERROR_STOP=1 -h localhost -U bratavan -d "$db" -f Logic/Database/schema.sql >/dev/null
+PGPASSWORD=bratavan psql -q -v ON_ERROR_STOP=1 -h localhost -U bratavan -d bratavan -f Logic/Database/schema.sql >/dev/null
 
-# The connection strings name no database: point the built test config at this one.
-dotnet build tests/BrataVan.Tests/BrataVan.Tests.csproj
-sed -i "s/Host=localhost;\(Database=[^;]*;\)*/Host=localhost;Database=$db;/" tests/BrataVan.Tests/bin/Debug/net10.0-windows/testhost.dll.config
-dotnet test tests/BrataVan.Tests/BrataVan.Tests.csproj --no-build "$@"
+dotnet test tests/BrataVan.Tests/BrataVan.Tests.csproj "$@"
