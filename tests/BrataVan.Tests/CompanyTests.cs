@@ -12,7 +12,7 @@ public class CompanyTests
     public void CompanyManager_GivesSeededCompanies_WeeklyPayments_AndPendingDebt()
     {
         var manager = new FIN_CompanyManager();
-        Assert.Subset(new HashSet<int> { 1, 2, 3, 4, 7 }, manager.GetAllBy().Select(c => c.Id_Empresa).ToHashSet());
+        Assert.Superset(new HashSet<int> { 1, 2, 3, 4, 7 }, manager.GetAllBy().Select(c => c.Id_Empresa).ToHashSet());
 
         var companyId = Random.Shared.Next(1000, int.MaxValue);
         DbHelper.Execute("INSERT INTO FIN_Company (Id_Empresa, Name) VALUES (@companyId, 'Prueba')", new { companyId });
