@@ -17,8 +17,9 @@ public static class MessageBox
 
 public static class Growl
 {
-    // As in HandyControl, a message with no Growl panel registered in the window is dropped.
-    public static void Error(string message, string token = "") { }
+    // The notification is shown as an error message box.
+    public static void Error(string message, string token = "")
+        => System.Windows.MessageBox.Show(message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
 }
 
 public class Card : ContentControl { }
