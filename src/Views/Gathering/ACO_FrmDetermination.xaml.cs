@@ -50,7 +50,6 @@ namespace BrataVan.Views.Gathering
 
         private void RefreshButton_Click(object sender, RoutedEventArgs e)
         {
-            MainWindow_Loaded(sender, e);
         }
     }
 }
