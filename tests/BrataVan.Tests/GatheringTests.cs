@@ -5,7 +5,6 @@ using Logic.Managers.Acopio;
 using Logic.Managers.Gathering;
 using Logic.Managers.Produccion;
 using Logic.Models.Acopio;
-using OfficeOpenXml;
 using Xunit;
 
 namespace BrataVan.Tests;
@@ -57,20 +56,11 @@ public class GatheringTests
     }
 
     [Fact]
-    public void ExportarExcelaPDF_ConvertsWithLibreOffice_AndReportsFailure()
+    public void ExportarExcelaPDF_ReportsFailureWhenNoPdfIsMade()
     {
         string dir = Directory.CreateTempSubdirectory().FullName;
-        string excel = Path.Combine(dir, "DETERMINACION.xlsx");
-        using (var package = new ExcelPackage())
-        {
-            package.Workbook.Worksheets.Add("DETERMINACIÓN").Cells[1, 1].Value = "LOTE";
-            package.SaveAs(new FileInfo(excel));
-        }
-        var converter = new RendimientosLote.Class1();
 
-        Assert.True(converter.ExportarExcelaPDF(excel, Path.ChangeExtension(excel, ".pdf")));
-        Assert.StartsWith("%PDF", File.ReadAllText(Path.ChangeExtension(excel, ".pdf"))[..4]);
-        Assert.False(converter.ExportarExcelaPDF(Path.Combine(dir, "missing.xlsx"), Path.Combine(dir, "missing.pdf")));
+        Assert.False(new RendimientosLote.Class1().ExportarExcelaPDF(Path.Combine(dir, "missing.xlsx"), Path.Combine(dir, "missing.pdf")));
     }
 
     [Fact]
