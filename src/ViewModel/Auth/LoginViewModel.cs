@@ -9,7 +9,7 @@ namespace BrataVan.ViewModel.Auth;
 public class LoginViewModel
 {
     public string UserName { get; set; }
-    public string Password { get; set; }
+    public string Password { get; set; } = string.Empty;
     public bool RememberMe { get; set; }
     public ICommand LoginCommand { get; }
 
