@@ -34,11 +34,12 @@ public class CompanyTests
     [Fact]
     public void WeekManager_FlagsTheWeekOfToday()
     {
+        var year = System.Globalization.ISOWeek.GetYear(DateTime.Today);
         var manager = new UTIL_WeekManager();
-        manager.GetAllByYear(DateTime.Today.Year);
+        manager.GetAllByYear(year);
         Assert.True(manager.Success, manager.Message);
-        Assert.Equal(System.Globalization.ISOWeek.GetWeeksInYear(DateTime.Today.Year), manager.DataList.Count);
-        Assert.Single(manager.DataList, w => w.IsActual);
+        Assert.Equal(System.Globalization.ISOWeek.GetWeeksInYear(year), manager.DataList.Count);
+        Assert.Equal(System.Globalization.ISOWeek.GetWeekOfYear(DateTime.Today), Assert.Single(manager.DataList, w => w.IsActual).Week_Id);
     }
 
     [Fact]

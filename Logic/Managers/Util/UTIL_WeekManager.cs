@@ -12,10 +12,10 @@ namespace Logic.Managers.Util
             Run(() =>
             {
                 var today = DateTime.Today;
-                DataList = DbHelper.GetTable("SELECT Week_Id, DateInit, DateEnd FROM UTIL_Week WHERE Year = @year ORDER BY WeekNumber", new { year })
+                DataList = DbHelper.GetTable("SELECT WeekNumber, DateInit, DateEnd FROM UTIL_Week WHERE Year = @year ORDER BY WeekNumber", new { year })
                     .Rows.Cast<DataRow>().Select(row => new UTIL_Week
                     {
-                        Week_Id = Convert.ToInt32(row["Week_Id"]),
+                        Week_Id = Convert.ToInt32(row["WeekNumber"]),
                         IsActual = ToDate(row["DateInit"]) <= today && today <= ToDate(row["DateEnd"])
                     }).ToList();
             });
