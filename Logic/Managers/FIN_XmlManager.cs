@@ -42,7 +42,7 @@ namespace Logic.Managers
         /// <summary>Las facturas CFDI subidas (con UUID), de la más reciente a la más antigua.</summary>
         public List<Xml> GetAllBy()
         {
-            DataList = Run(() => DbHelper.GetTable(
+            return Run(() => DbHelper.GetTable(
                 "SELECT Xml_Id, UUID, Folio, DateFactura, ProviderName, ProviderRFC, ReceptorRFC, Moneda, MetodoPago, TotalMXN, TotalUSD, " +
                 "PaymentConcept, TotalRetenciones, TotalImpuestosTransladados, TasaCuota, FileName, IdUserCreated FROM FIN_Xml " +
                 "WHERE UUID IS NOT NULL ORDER BY Xml_Id DESC").Rows.Cast<System.Data.DataRow>().Select(row => new Xml
@@ -65,7 +65,6 @@ namespace Logic.Managers
                     FileName = row["FileName"] as string,
                     IdUserCreated = row["IdUserCreated"] as int? ?? 0
                 }).ToList()) ?? new List<Xml>();
-            return DataList;
         }
     }
 }

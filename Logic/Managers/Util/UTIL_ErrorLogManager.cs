@@ -7,11 +7,8 @@ namespace Logic.Managers.Util
     {
         public void Insert(UTIL_ErrorLog log)
         {
-            Run(() =>
-            {
-                InsertedId = DbHelper.Insert("INSERT INTO UTIL_ErrorLog (IdUser, ErrorMessage, LogDate) VALUES (@IdUser, @ErrorMessage, @LogDate)",
-                    new { log.IdUser, log.ErrorMessage, log.LogDate });
-            });
+            Run(() => DbHelper.Execute("INSERT INTO UTIL_ErrorLog (IdUser, ErrorMessage, LogDate) VALUES (@IdUser, @ErrorMessage, @LogDate)",
+                new { log.IdUser, log.ErrorMessage, log.LogDate }));
         }
     }
 }

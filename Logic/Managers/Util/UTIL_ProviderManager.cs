@@ -6,7 +6,7 @@ namespace Logic.Managers.Util
 {
     public class UTIL_ProviderManager : BaseManager<UTIL_Provider>
     {
-        private const string Columns = "Provider_ID, Wallet_ID, ProviderName, RFC, ConceptCustom, IsForeign, IsAduanal, IsServicios, DiscountMXN, DiscountUSD, BankName, Clabe, BankNameUSD, ClabeUSD, Address, Description, IdUserCreated, IdUserModified";
+        private const string Columns = "Provider_ID, ProviderName, RFC, ConceptCustom, IsForeign, IsAduanal, IsServicios, DiscountMXN, DiscountUSD, BankName, Clabe, BankNameUSD, ClabeUSD, Address, Description, IdUserCreated, IdUserModified";
 
         public void GetAllBy(int? walletId)
         {
