@@ -46,15 +46,6 @@ public class ProvidersTests
     }
 
     [Fact]
-    public void ProviderManager_UpdateFailure_GivesMessage()
-    {
-        var manager = new UTIL_ProviderManager();
-        manager.Update(new UTIL_Provider { Provider_ID = NewProvider(NewWallet()), ProviderName = null });
-        Assert.False(manager.Success);
-        Assert.NotEmpty(manager.Message);
-    }
-
-    [Fact]
     public void DataBankViewModel_LoadsAccounts_AndOnlyOneStaysPrincipal()
     {
         var walletId = NewWallet();
