@@ -20,12 +20,13 @@ public partial class FIN_FrmDebt : Window
 
     public FIN_FrmDebt()
     {
+        Application.Current.Windows.OfType<FIN_FrmWallets>().FirstOrDefault()?.Close();
         InitializeComponent();
     }
 
     private void Window_Loaded(object sender, RoutedEventArgs e)
     {
-        _debtViewModel = new DebtViewModel(_WalletID, _IdUsuario);
+        _debtViewModel = new DebtViewModel(_WalletID);
         _paymentViewModel = new CtrlScheduledPaymentViewModel(_WalletID);
         DataContext = _debtViewModel;
         dgPayments.DataContext = _paymentViewModel;
@@ -64,6 +65,7 @@ public partial class FIN_FrmDebt : Window
         {
             DataContext = new PartialPaymentViewModel(debts) { _WalletID = _WalletID, _IdUsuario = _IdUsuario, _SelectedPeriod = _debtViewModel.Period }
         }.ShowDialog();
+        _debtViewModel.SeedData();
     }
 
     private void btnRequis_Click(object sender, RoutedEventArgs e)
