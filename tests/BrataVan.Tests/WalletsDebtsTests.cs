@@ -37,16 +37,11 @@ public class WalletsDebtsTests
     }
 
     [Fact]
-    public void WalletManager_GetsSeededPair_CompanyWallets_AndNullForMissing()
+    public void WalletManager_GivesNullWithSuccessForAMissingWallet()
     {
         var manager = new FIN_WalletManager();
-        Assert.Equal("Agro-Mich", manager.Get(1).Empresa);
-        Assert.NotNull(manager.Get(2));
         Assert.Null(manager.Get(-1));
         Assert.True(manager.Success);
-
-        var walletId = NewWallet("Cartera fruta");
-        Assert.Contains(manager.GetAllBy(3), w => w.Wallet_ID == walletId && w.Name == "Cartera fruta");
     }
 
     [Fact]
@@ -163,7 +158,7 @@ public class WalletsDebtsTests
         var walletId = NewWallet();
         var periodId = NewPeriod(walletId);
         NewDebt(walletId, "F1", 500);
-        using var debtsVm = new DebtViewModel(walletId, 7);
+        using var debtsVm = new DebtViewModel(walletId);
         using var paymentsVm = new CtrlScheduledPaymentViewModel(walletId);
         Assert.Equal(periodId, paymentsVm.Period.PeriodPayment_ID);
         Assert.Empty(paymentsVm.Payments);

@@ -14,9 +14,6 @@ namespace BrataVan.ViewModel.Finance;
 /// </summary>
 public class CustomerDebtViewModel : INotifyPropertyChanged
 {
-    public int _WalletID { get; set; }
-    public int _IdUsuario { get; set; }
-
     private List<ClientDebt> _allItems = new();
     private ObservableCollection<ClientDebt> _customers;
     public ObservableCollection<ClientDebt> Customers
@@ -62,9 +59,6 @@ public class CustomerDebtViewModel : INotifyPropertyChanged
     {
         GoToNextPageCommand = new RelayCommandHelper(() => CurrentPage++, () => CurrentPage < TotalPages);
         GoToPreviousPageCommand = new RelayCommandHelper(() => CurrentPage--, () => CurrentPage > 1);
-        _WalletID = walletId;
-        _IdUsuario = idUsuario;
-
         var wallet = new FIN_WalletManager().Get(walletId);
         if (wallet != null)
             _allItems = GetClients(wallet.Id_Empresa, wallet.Name.Contains("Cartera internacional"));

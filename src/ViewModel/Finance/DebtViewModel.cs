@@ -18,7 +18,6 @@ public class DebtViewModel : INotifyPropertyChanged, IDisposable
     private readonly EventAggregatorHelper _eventAggregator = new();
 
     public int _WalletID { get; set; }
-    public int _IdUsuario { get; set; }
 
     private Wallet _wallet;
     public Wallet Wallet
@@ -41,10 +40,9 @@ public class DebtViewModel : INotifyPropertyChanged, IDisposable
         set { _debts = value; OnPropertyChanged(nameof(Debts)); }
     }
 
-    public DebtViewModel(int walletId, int idUsuario)
+    public DebtViewModel(int walletId)
     {
         _WalletID = walletId;
-        _IdUsuario = idUsuario;
         Wallet = new FIN_WalletManager().Get(walletId);
         SeedData();
         _eventAggregator.Subscribe<EventComms>(OnEventComms);

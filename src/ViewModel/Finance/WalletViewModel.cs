@@ -16,8 +16,6 @@ namespace BrataVan.ViewModel.Finance;
 /// </summary>
 public class WalletViewModel
 {
-    public int _IdCompany { get; set; }
-    public int _IdUsuario { get; set; }
     public string Title { get; set; }
 
     public ObservableCollection<Wallet> Wallets { get; set; }
@@ -34,8 +32,6 @@ public class WalletViewModel
 
     public WalletViewModel(int idCompany, int idUsuario)
     {
-        _IdCompany = idCompany;
-        _IdUsuario = idUsuario;
         Title = $"Carteras {new FIN_CompanyManager().GetAllBy().FirstOrDefault(c => c.Id_Empresa == idCompany)?.Name}";
 
         Wallets = new ObservableCollection<Wallet>(new FIN_WalletManager().GetAllBy(idCompany));
