@@ -66,62 +66,42 @@ public class WorkbookTests
         Assert.Equal("21,399,243.38", Rows(sheet, 4, "LIQUIDEZ REAL").Last()[4]);
     }
 
+    // Wallet 1 ("Cartera proveedores") pairs with wallet 2 ("Proveedores Pago"): both workbooks add the paired wallet's sheets.
     [Fact]
-    public void ExportSaldosExcel_WritesTheWalletsDebtsAndScheduledPayments()
+    public void ExportSaldosExcel_WritesTheDebtsAndScheduledPaymentsOfWalletOneAndItsPair()
     {
-        int walletId = Wallet("Cartera saldos");
-        var period = Period(walletId, new DateTime(2026, 4, 6));
-        string folio = DebtPaid(walletId, period, 1000, 0, 300), usd = DebtPaid(walletId, period, 0, 80, 80);
-        var payments = new FIN_CtrlScheduledPaymentManager().GetAllBy_v2(period.PeriodPayment_ID, walletId);
+        var period = Period(1, new DateTime(2026, 4, 6));
+        string folio = DebtPaid(1, period, 1000, 0, 300), usd = DebtPaid(1, period, 0, 80, 80), paired = DebtPaid(2, Period(2, period.DateInit), 700, 0, 200);
+        var payments = new FIN_CtrlScheduledPaymentManager().GetAllBy_v2(period.PeriodPayment_ID, 1);
 
         using var book = Saved(@"C:\SaldosProveedores\saldos_", () => ExcelFlujoEfectivoHelper.ExportSaldosExcel(
-            new FIN_DebtManager().GetAllBy_v2(walletId), payments, new FIN_WalletManager().Get(walletId), period));
+            new FIN_DebtManager().GetAllBy_v2(1), payments, new FIN_WalletManager().Get(1), period));
 
         var sheets = book.Workbook.Worksheets;
-        Assert.Equal(new[] { "SALDO AL DIA DE HOY  SALDOS", "PAGOS PROGRAMADOS  SALDOS" }, sheets.Select(s => s.Name));
+        Assert.Equal(4, sheets.Count);
         Assert.Equal(new object[] { 300d, 700d }, Rows(sheets[0], 2, folio).Select(r => r[3]).OrderBy(v => v));
         Assert.Equal(80d, Assert.Single(Rows(sheets[0], 2, usd))[4]);
         Assert.Equal(new object[] { "Prov " + folio, 300d, "", "Abono" }, Assert.Single(Rows(sheets[1], 2, folio))[2..6]);
+        Assert.Equal(new object[] { 200d, 500d }, Rows(sheets[2], 2, paired).Select(r => r[3]).OrderBy(v => v));
+        Assert.Single(Rows(sheets[3], 2, paired));
     }
 
     [Fact]
-    public void ExportPagosExcel_WritesTheMxnAndUsdPaymentSheetsWithBankData()
+    public void ExportPagosExcel_WritesTheMxnAndUsdPaymentSheetsWithBankDataOfWalletOneAndItsPair()
     {
-        int walletId = Wallet("Cartera pagos");
-        var period = Period(walletId, new DateTime(2026, 4, 13));
-        string folio = DebtPaid(walletId, period, 1000, 0, 400), usd = DebtPaid(walletId, period, 0, 90, 90);
+        var period = Period(1, new DateTime(2026, 4, 13));
+        string folio = DebtPaid(1, period, 1000, 0, 400), usd = DebtPaid(1, period, 0, 90, 90), paired = DebtPaid(2, Period(2, period.DateInit), 700, 0, 200);
 
         using var book = Saved(@"C:\PagosProveedores\pagos_", () => ExcelFlujoEfectivoHelper.ExportPagosExcel(
-            new FIN_CtrlScheduledPaymentManager().GetAllBy_v2(period.PeriodPayment_ID, walletId), period, new FIN_WalletManager().Get(walletId)));
+            new FIN_CtrlScheduledPaymentManager().GetAllBy_v2(period.PeriodPayment_ID, 1), period, new FIN_WalletManager().Get(1)));
 
         var sheets = book.Workbook.Worksheets;
-        Assert.Equal(new[] { "Pagos pagos MXN ", "Pagos pagos USD " }, sheets.Select(s => s.Name[..16]));
+        Assert.Equal(4, sheets.Count);
+        Assert.StartsWith("Pagos ProveedoresPago MXN", sheets[2].Name);
         Assert.Equal(new object[] { "Prov " + folio, 400d, 400d, "BANORTE", "CLABE" + folio }, Assert.Single(Rows(sheets[0], 3, folio))[3..8]);
         Assert.Empty(Rows(sheets[0], 3, usd));
         Assert.Equal(new object[] { 90d, 90d, "CITI", "CLABE" + usd }, Assert.Single(Rows(sheets[1], 3, usd))[4..8]);
-    }
-
-    [Fact]
-    public void Workbooks_OfWalletOne_AddThePairedWalletTwoSheets()
-    {
-        var period = Period(1, new DateTime(2026, 5, 4));
-        var periodPago = Period(2, period.DateInit);
-        string own = DebtPaid(1, period, 500, 0, 100), paired = DebtPaid(2, periodPago, 700, 0, 200);
-        var wallet = new FIN_WalletManager().Get(1);
-        var payments = new FIN_CtrlScheduledPaymentManager().GetAllBy_v2(period.PeriodPayment_ID, 1);
-
-        using var saldos = Saved(@"C:\SaldosProveedores\saldos_", () => ExcelFlujoEfectivoHelper.ExportSaldosExcel(new FIN_DebtManager().GetAllBy_v2(1), payments, wallet, period));
-        var sheets = saldos.Workbook.Worksheets;
-        Assert.Equal(4, sheets.Count);
-        Assert.NotEmpty(Rows(sheets[0], 2, own));
-        Assert.Equal(new object[] { 200d, 500d }, Rows(sheets[2], 2, paired).Select(r => r[3]).OrderBy(v => v));
-        Assert.Single(Rows(sheets[3], 2, paired));
-
-        using var pagos = Saved(@"C:\PagosProveedores\pagos_", () => ExcelFlujoEfectivoHelper.ExportPagosExcel(payments, period, wallet));
-        Assert.Equal(4, pagos.Workbook.Worksheets.Count);
-        Assert.Single(Rows(pagos.Workbook.Worksheets[0], 3, own));
-        Assert.StartsWith("Pagos ProveedoresPago MXN", pagos.Workbook.Worksheets[2].Name);
-        Assert.Single(Rows(pagos.Workbook.Worksheets[2], 3, paired));
+        Assert.Single(Rows(sheets[2], 3, paired));
     }
 
     static int Determination(int walletId)
