@@ -69,23 +69,24 @@ namespace Logic.Database
             return CreateCommand(connection, sql, parameters).ExecuteScalar();
         }
 
-        /// <summary>Ejecuta un INSERT y devuelve el id generado en la misma conexión.</summary>
+        /// <summary>
+        /// Ejecuta un INSERT y devuelve el id generado en la misma conexión: en SQL Server con SCOPE_IDENTITY()
+        /// en el mismo lote (un comando con parámetros es su propio ámbito), en PostgreSQL con lastval().
+        /// </summary>
         public static int Insert(DbConnection connection, string sql, object parameters = null, DbTransaction transaction = null)
         {
-            CreateCommand(connection, sql, parameters, transaction).ExecuteNonQuery();
-            return GetNewId(connection, transaction);
+            if (connection is NpgsqlConnection)
+            {
+                CreateCommand(connection, sql, parameters, transaction).ExecuteNonQuery();
+                return Convert.ToInt32(CreateCommand(connection, "SELECT lastval()", null, transaction).ExecuteScalar());
+            }
+            return Convert.ToInt32(CreateCommand(connection, sql + "; SELECT CAST(SCOPE_IDENTITY() AS int)", parameters, transaction).ExecuteScalar());
         }
 
         public static int Insert(string sql, object parameters = null, string name = AgroExport)
         {
             using var connection = GetConnection(name);
             return Insert(connection, sql, parameters);
-        }
-
-        public static int GetNewId(DbConnection connection, DbTransaction transaction = null)
-        {
-            var sql = connection is NpgsqlConnection ? "SELECT lastval()" : "SELECT CAST(SCOPE_IDENTITY() AS int)";
-            return Convert.ToInt32(CreateCommand(connection, sql, null, transaction).ExecuteScalar());
         }
     }
 }

@@ -1,6 +1,9 @@
 using BrataVan.Helpers;
 using Xunit;
 
+// EventAggregatorHelper keeps one shared subscriber list, which view models in other test classes also use.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BrataVan.Tests;
 
 public class EventAggregatorTests
