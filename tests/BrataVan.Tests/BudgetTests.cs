@@ -107,6 +107,9 @@ public class BudgetTests
     {
         var (unit, _, _, _, s1) = Setup();
         var vm = new BudgetAdvanceViewModel { IdUnidadNegocio = unit, YearInit = 2031, YearEnd = 2031 };
+        vm.SetUnidadesNegocio();
+        Assert.Equal((0, "Todas"), ((int)vm.UnidadesNegocio.Rows[0]["IdUnidadNegocio"], vm.UnidadesNegocio.Rows[0]["Nombre"]));
+        Assert.Contains(vm.UnidadesNegocio.Rows.Cast<DataRow>(), r => (int)r["IdUnidadNegocio"] == unit);
 
         vm.StartDrag("Segmentos");
         vm.DropItem("Cuentas maestras");
@@ -127,7 +130,7 @@ public class BudgetTests
     public void Advance_ExportsTablesAndLogsToExcel()
     {
         var (unit, m, _, _, _) = Setup();
-        var vm = new BudgetAdvanceViewModel { IdUnidadNegocio = unit, YearInit = 2031, YearEnd = 2031, SelectedMonth = 2, _IdUsuario = 9 };
+        var vm = new BudgetAdvanceViewModel { IdUnidadNegocio = unit, YearInit = 2031, YearEnd = 2031, SelectedMonth = 2 };
         vm.PageLoad();
         vm.SeedData((2, vm.Periods, 2031, 2031, m, 0, 0), 1);
 
@@ -146,10 +149,12 @@ public class BudgetTests
             File.Delete(path);
         }
 
+        string entry = "Bitácora " + U();
+        DbHelper.Execute("INSERT INTO CTRA_BudgetLog (IdUsuario, Fecha, Accion, Detalle) VALUES (9, @fecha, 'Autorización', @entry)", new { fecha = DateTime.Now, entry });
         string today = DateTime.Today.ToString("yyyy-MM-dd");
         string logs = vm.ExportLogs(today, today).Replace("Archivo exportado: ", "");
         using (var package = new ExcelPackage(new FileInfo(logs)))
-            Assert.Contains(package.Workbook.Worksheets.First().Cells.Select(c => c.Text), t => t.StartsWith("Avance 2031-2031, meses 1,2"));
+            Assert.Contains(package.Workbook.Worksheets.First().Cells.Select(c => c.Text), t => t == entry);
         File.Delete(logs);
         Assert.StartsWith("No hay registros", vm.ExportLogs("1990-01-01", "1990-01-02"));
     }

@@ -162,19 +162,12 @@ namespace Logic.Managers.Contraloria
                     transaction).ExecuteNonQuery();
                 if (rows == 0)
                     throw new InvalidOperationException("No existe la cuenta presupuestada.");
-                DbHelper.CreateCommand(connection, LogSql,
+                DbHelper.CreateCommand(connection, "INSERT INTO CTRA_BudgetLog (IdUsuario, Fecha, Accion, Detalle) VALUES (@idUser, @fecha, @accion, @detalle)",
                     new { idUser, fecha = DateTime.Now, accion = account.Autorizado ? "Autorización" : "Cambio de importe",
                         detalle = $"{account.BudgetAccount} / {account.Segmento} {account.Mes}/{account.Anio}: {account.ImporteAutorizado:N2}" },
                     transaction).ExecuteNonQuery();
                 transaction.Commit();
             });
-        }
-
-        private const string LogSql = "INSERT INTO CTRA_BudgetLog (IdUsuario, Fecha, Accion, Detalle) VALUES (@idUser, @fecha, @accion, @detalle)";
-
-        public void InsertLog(int idUser, string accion, string detalle)
-        {
-            Run(() => { DbHelper.Execute(LogSql, new { idUser, fecha = DateTime.Now, accion, detalle }); });
         }
 
         /// <summary>Bitácora desde (inclusive) hasta (exclusive).</summary>

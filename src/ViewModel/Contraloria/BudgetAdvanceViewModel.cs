@@ -73,7 +73,6 @@ namespace BrataVan.ViewModel.Contraloria
                 Periods = Enumerable.Range(1, SelectedMonth).ToList();
             allYear = false;
             LoadLevel1();
-            budgetManager.InsertLog(_IdUsuario, "Consulta", $"Avance {YearInit}-{YearEnd}, meses {string.Join(",", Periods)}");
         }
 
         public async void PageLoad(ProgressBar bar) => await Load(bar, PageLoad);
