@@ -21,12 +21,10 @@ CREATE TABLE ACO_CatalogoBonificaciones (
 );
 
 -- Núcleo de finanzas, compartido por las empresas, carteras, proveedores, facturas, deudas y pagos.
--- Cada issue agrega sus propias tablas al final de este archivo.
 
 CREATE TABLE FIN_Company (
     Id_Empresa int PRIMARY KEY,
-    Name varchar(100) NOT NULL,
-    IsEnabled boolean NOT NULL DEFAULT true
+    Name varchar(100) NOT NULL
 );
 
 -- Una cartera (Proveedores, Proyectos, Fruta, clientes) de una empresa
@@ -97,8 +95,7 @@ CREATE TABLE FIN_Xml (
     FileName varchar(300),
     segmentoNegocio varchar(100),
     UsuarioAutoriza varchar(100),
-    IdUserCreated int,
-    DateCreated timestamp
+    IdUserCreated int
 );
 
 CREATE TABLE FIN_ConceptosXml (
@@ -122,14 +119,13 @@ CREATE TABLE FIN_CtrlScheduledPayment (
     Discount numeric(18,2) NOT NULL DEFAULT 0,
     ConceptCustom varchar(300),
     OffTime boolean NOT NULL DEFAULT false,
-    IdUserCreated int,
-    DateCreated timestamp
+    IdUserCreated int
 );
 
 INSERT INTO FIN_Company (Id_Empresa, Name) VALUES
     (1, 'Agro-Mich'), (2, 'TRM'), (3, 'Villita'), (4, 'Empacadora'), (7, 'Agro-Jal');
 
--- Issue 4: carteras 1 y 2 (el par de los libros de saldos y pagos), requisiciones y prorrateo de facturas
+-- Carteras 1 y 2 (el par de los libros de saldos y pagos), requisiciones y prorrateo de facturas
 INSERT INTO FIN_Wallet (Wallet_ID, Name, Id_Empresa, MainPhoto) VALUES
     (1, 'Cartera proveedores', 1, 'logotipo.png'), (2, 'Proveedores Pago', 1, 'logotipo.png');
 SELECT setval(pg_get_serial_sequence('fin_wallet', 'wallet_id'), (SELECT MAX(Wallet_ID) FROM FIN_Wallet));
@@ -162,11 +158,10 @@ CREATE TABLE FIN_CtrlXmlApportionment (
     Amount numeric(18,2) NOT NULL DEFAULT 0,
     Moneda varchar(10),
     IdUserCreated int,
-    DateCreated timestamp,
     UNIQUE (Xml_Id, id_ListaCompra)
 );
 
--- Issue 3: sign-in, weeks, error log, provider bank accounts and the accounting system's customer documents
+-- Inicio de sesión, semanas, bitácora de errores, cuentas bancarias de proveedores y documentos de clientes del sistema contable
 
 CREATE TABLE AUT_User (
     Id_User serial PRIMARY KEY,
@@ -243,13 +238,12 @@ CREATE TABLE UTIL_ProviderDataBank (
 CREATE TABLE CONTPAQ_CustomerDocument (
     Document_ID serial PRIMARY KEY,
     Report_ID int NOT NULL,
-    CustomerName varchar(300),
     ServiceType varchar(100),
     International boolean NOT NULL DEFAULT false,
     Pending numeric(18,2) NOT NULL DEFAULT 0
 );
 
--- Issue 5: acopio (determinaciones de fruta, lotes, incidencias, bonificaciones, archivos, órdenes de trámite)
+-- Acopio (determinaciones de fruta, lotes, incidencias, bonificaciones, archivos, órdenes de trámite)
 
 -- Determinación de pago de fruta de una cartera; Xml_Id es la factura del beneficiario y Ruta_Expediente su carpeta
 CREATE TABLE FIN_CtrlLotesDebt (
@@ -321,8 +315,7 @@ CREATE TABLE ACO_ArchivosExpediente (
     Id_Determinacion int NOT NULL REFERENCES FIN_CtrlLotesDebt (CtrlLotesDebt_Id),
     Nombre_Archivo varchar(300) NOT NULL,
     Tipo varchar(20) NOT NULL,
-    IdUserCreated int,
-    DateCreated timestamp
+    IdUserCreated int
 );
 
 -- Conceptos comerciales de proveedores cargados a los lotes
@@ -372,11 +365,10 @@ CREATE TABLE Notify_SmsPagoProductores (
     Id_Usuario int NOT NULL,
     Message varchar(500) NOT NULL,
     Phone_Dest varchar(20),
-    Status int NOT NULL DEFAULT 0,
-    DateCreated timestamp
+    Status int NOT NULL DEFAULT 0
 );
 
--- Issue 6: presupuestos (contraloría)
+-- Presupuestos (contraloría)
 CREATE TABLE CTRA_BusinessUnit (
     IdBusinessUnit serial PRIMARY KEY,
     Name varchar(100) NOT NULL
@@ -444,8 +436,7 @@ CREATE TABLE CTRA_BudgetedAccount (
     Importe numeric(18,2) NOT NULL DEFAULT 0,
     ImporteAutorizado numeric(18,2) NOT NULL DEFAULT 0,
     Autorizado int NOT NULL DEFAULT 0,
-    IdUsuarioAutoriza int,
-    FechaAutorizacion timestamp
+    IdUsuarioAutoriza int
 );
 
 -- Bitácora de presupuestos

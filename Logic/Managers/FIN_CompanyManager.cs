@@ -6,10 +6,10 @@ namespace Logic.Managers
 {
     public class FIN_CompanyManager : BaseManager<Company>
     {
-        /// <summary>Las empresas activas; IsEnabled queda en false hasta que un rol del usuario la habilite.</summary>
+        /// <summary>Las empresas; IsEnabled queda en false hasta que un rol del usuario la habilite.</summary>
         public List<Company> GetAllBy()
         {
-            return Run(() => DbHelper.GetTable("SELECT Id_Empresa, Name FROM FIN_Company WHERE IsEnabled = @IsEnabled ORDER BY Id_Empresa", new { IsEnabled = true })
+            return Run(() => DbHelper.GetTable("SELECT Id_Empresa, Name FROM FIN_Company ORDER BY Id_Empresa")
                 .Rows.Cast<DataRow>().Select(row => new Company { Id_Empresa = Convert.ToInt32(row["Id_Empresa"]), Name = row["Name"] as string }).ToList())
                 ?? new List<Company>();
         }

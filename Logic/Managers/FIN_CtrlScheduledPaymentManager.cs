@@ -15,7 +15,7 @@ namespace Logic.Managers
         /// </summary>
         public List<CtrlScheduledPayment> GetAllBy_v2(int periodPaymentId, int walletId)
         {
-            DataList = Run(() => DbHelper.GetTable(
+            return Run(() => DbHelper.GetTable(
                 "SELECT s.CtrlScheduledPayment_ID, s.TotalMXN, s.TotalUSD, s.Discount, s.ConceptCustom, s.OffTime, " +
                 "x.ProviderName, x.Folio, x.DateFactura, x.Moneda, x.segmentoNegocio, x.UsuarioAutoriza, x.ProviderRFC, " +
                 "p.BankName, p.BankNameUSD, p.Clabe, p.ClabeUSD, p.IsForeign " +
@@ -44,7 +44,6 @@ namespace Logic.Managers
                     ClabeUSD = row["ClabeUSD"] as string,
                     IsForeign = row["IsForeign"] as bool? ?? false
                 }).ToList()) ?? new List<CtrlScheduledPayment>();
-            return DataList;
         }
 
         /// <summary>
@@ -57,7 +56,6 @@ namespace Logic.Managers
             {
                 using var connection = DbHelper.GetConnection();
                 using var transaction = connection.BeginTransaction();
-                var now = DateTime.Now;
                 foreach (var debt in debts)
                 {
                     var mxn = (decimal)debt.TotalMXN;
@@ -70,9 +68,9 @@ namespace Logic.Managers
                         throw new InvalidOperationException($"El pago de la factura {debt.Folio} excede lo pendiente.");
 
                     DbHelper.CreateCommand(connection,
-                        "INSERT INTO FIN_CtrlScheduledPayment (PeriodPayment_ID, Xml_Id, TotalMXN, TotalUSD, ConceptCustom, IdUserCreated, DateCreated) " +
-                        "VALUES (@periodPaymentId, @Xml_Id, @mxn, @usd, @concept, @idUsuario, @now)",
-                        new { periodPaymentId, debt.Xml_Id, mxn, usd, concept, idUsuario, now }, transaction).ExecuteNonQuery();
+                        "INSERT INTO FIN_CtrlScheduledPayment (PeriodPayment_ID, Xml_Id, TotalMXN, TotalUSD, ConceptCustom, IdUserCreated) " +
+                        "VALUES (@periodPaymentId, @Xml_Id, @mxn, @usd, @concept, @idUsuario)",
+                        new { periodPaymentId, debt.Xml_Id, mxn, usd, concept, idUsuario }, transaction).ExecuteNonQuery();
                 }
                 transaction.Commit();
             });

@@ -16,7 +16,7 @@ namespace Logic.Managers
         /// </summary>
         public List<Debt> GetAllBy_v2(int walletId)
         {
-            DataList = Run(() => DbHelper.GetTable(
+            return Run(() => DbHelper.GetTable(
                 "SELECT Xml_Id, Folio, DateFactura, ProviderName, ProviderRFC, ConceptCustom, PaymentConcept, Moneda, " +
                 "PendingMXN, PendingUSD, segmentoNegocio, UsuarioAutoriza FROM FIN_Xml " +
                 "WHERE Wallet_ID = @walletId AND (PendingMXN > 0 OR PendingUSD > 0) ORDER BY DateFactura, Xml_Id",
@@ -37,18 +37,17 @@ namespace Logic.Managers
                     segmentoNegocio = row["segmentoNegocio"] as string,
                     UsuarioAutoriza = row["UsuarioAutoriza"] as string
                 }).ToList()) ?? new List<Debt>();
-            return DataList;
         }
 
         /// <summary>Registra una factura capturada a mano como deuda de la cartera, pendiente por su total.</summary>
         public void InsertSingle(Xml model, int walletId, string concept)
         {
-            InsertedId = Run(() => DbHelper.Insert(
+            Run(() => DbHelper.Execute(
                 "INSERT INTO FIN_Xml (Id_Empresa, Wallet_ID, Folio, DateFactura, ProviderName, ProviderRFC, Moneda, " +
-                "TotalMXN, TotalUSD, PendingMXN, PendingUSD, PaymentConcept, ConceptCustom, IdUserCreated, DateCreated) " +
+                "TotalMXN, TotalUSD, PendingMXN, PendingUSD, PaymentConcept, ConceptCustom, IdUserCreated) " +
                 "VALUES ((SELECT Id_Empresa FROM FIN_Wallet WHERE Wallet_ID = @walletId), @walletId, @Folio, @DateFactura, " +
                 "@ProviderName, @ProviderRFC, @Moneda, @TotalMXN, @TotalUSD, @TotalMXN, @TotalUSD, @PaymentConcept, @concept, " +
-                "@IdUserCreated, @now)",
+                "@IdUserCreated)",
                 new
                 {
                     walletId,
@@ -61,8 +60,7 @@ namespace Logic.Managers
                     TotalUSD = (decimal)model.TotalUSD,
                     model.PaymentConcept,
                     concept,
-                    model.IdUserCreated,
-                    now = DateTime.Now
+                    model.IdUserCreated
                 }));
         }
     }

@@ -21,9 +21,8 @@ namespace Logic.Managers
 
         public List<Wallet> GetAllBy(int idCompany)
         {
-            DataList = Run(() => DbHelper.GetTable(Select + "WHERE w.Id_Empresa = @idCompany ORDER BY w.Wallet_ID", new { idCompany })
+            return Run(() => DbHelper.GetTable(Select + "WHERE w.Id_Empresa = @idCompany ORDER BY w.Wallet_ID", new { idCompany })
                 .Rows.Cast<DataRow>().Select(Map).ToList()) ?? new List<Wallet>();
-            return DataList;
         }
 
         private static Wallet Map(DataRow row) => new Wallet

@@ -17,14 +17,14 @@ namespace Logic.Managers
 
                 model.Xml_Id = DbHelper.Insert(connection,
                     "INSERT INTO FIN_Xml (UUID, Folio, DateFactura, ProviderName, ProviderRFC, ReceptorRFC, Moneda, MetodoPago, TotalMXN, TotalUSD, PendingMXN, PendingUSD, " +
-                    "PaymentConcept, TotalRetenciones, TotalImpuestosTransladados, TasaCuota, FileName, IdUserCreated, DateCreated) " +
+                    "PaymentConcept, TotalRetenciones, TotalImpuestosTransladados, TasaCuota, FileName, IdUserCreated) " +
                     "VALUES (@UUID, @Folio, @DateFactura, @ProviderName, @ProviderRFC, @ReceptorRFC, @Moneda, @MetodoPago, @TotalMXN, @TotalUSD, @TotalMXN, @TotalUSD, " +
-                    "@PaymentConcept, @TotalRetenciones, @TotalImpuestosTransladados, @TasaCuota, @FileName, @IdUserCreated, @DateCreated)",
+                    "@PaymentConcept, @TotalRetenciones, @TotalImpuestosTransladados, @TasaCuota, @FileName, @IdUserCreated)",
                     new
                     {
                         model.UUID, model.Folio, model.DateFactura, model.ProviderName, model.ProviderRFC, model.ReceptorRFC, model.Moneda, model.MetodoPago,
                         model.TotalMXN, model.TotalUSD, model.PaymentConcept, model.TotalRetenciones, model.TotalImpuestosTransladados, model.TasaCuota,
-                        model.FileName, model.IdUserCreated, DateCreated = DateTime.Now
+                        model.FileName, model.IdUserCreated
                     }, transaction);
 
                 foreach (var concept in model.ConceptsXml ?? new List<ConceptosXml>())
@@ -34,7 +34,6 @@ namespace Logic.Managers
                         new { model.Xml_Id, concept.Cantidad, concept.Description, concept.ClaveProdServ, concept.ValorUnitario, concept.TotalMXN, concept.TotalUSD },
                         transaction).ExecuteNonQuery();
 
-                InsertedId = model.Xml_Id;
                 transaction.Commit();
             });
         }

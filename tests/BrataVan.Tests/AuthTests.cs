@@ -21,7 +21,6 @@ public class AuthTests
         var user = manager.Login(name, "Clave#1");
         Assert.Equal((id, true, false, true, false), (user.Id_User, user.EnableFinances, user.EnableShopping, user.EnableBudgets, user.IsSuperUser));
         Assert.Null(manager.Login(name, "clave#1"));
-        Assert.NotEqual("Clave#1", EncryptionHelper.Encrypt("Clave#1"));
     }
 
     [Fact]

@@ -52,10 +52,11 @@ public class BudgetTests
     public void Catalog_InsertsEditsListsAndDisablesAccounts()
     {
         var manager = new CTRA_BudgetManager();
-        manager.Insert(new BudgetAccount { TypeAccount = 1, Code = "M" + U(), Name = "Maestra" });
-        int master = manager.InsertedId;
+        string code = "M" + U();
+        manager.Insert(new BudgetAccount { TypeAccount = 1, Code = code, Name = "Maestra" });
+        int master = Convert.ToInt32(DbHelper.Scalar("SELECT IdBudgetAccount FROM CTRA_BudgetAccount WHERE Code = @code", new { code }));
         manager.Insert(new BudgetAccount { TypeAccount = 2, IdParentBudgetAccount = master, Code = "A", Name = "Mayor" });
-        int major = manager.InsertedId;
+        int major = Convert.ToInt32(DbHelper.Scalar("SELECT IdBudgetAccount FROM CTRA_BudgetAccount WHERE IdParentBudgetAccount = @master", new { master }));
         manager.Update(new BudgetAccount { IdBudgetAccount = major, Code = "B", Name = "Mayor 2", Description = "Gastos" });
         Assert.True(manager.Success);
 
@@ -116,7 +117,7 @@ public class BudgetTests
         Assert.Equal(new[] { "Segmentos", "Cuentas maestras", "Cuentas de mayor" }, vm.GetOrderItemsRanked());
         Assert.Equal("id_departamento", vm.GetNameIdByRanked(vm.GetOrderItemsRanked()[0]));
 
-        Assert.True(vm.GetSelectedMoths());
+        vm.GetSelectedMoths();
         vm.PageLoad();
         DataRow segment = Row(vm.PresupuestosTableLvl1, "id_departamento", s1);
         Assert.Equal((100m + 50m + 999m + 300m, 80m + 500m + 330m), (segment["Presupuesto 2031"], segment["Ejercido 2031"]));

@@ -51,7 +51,6 @@ public class GatheringTests
         var costos = new CostoGeneralManager();
         var line = Assert.Single(costos.GetAllBy(match));
         Assert.True(costos.Success);
-        Assert.Same(costos.DataList[0], line);
         Assert.Equal((lote, "Juan", 1000d, 800d), (line.Id_Palletizado, line.Productor, line.Pesada1, line.TotalPagar));
     }
 

@@ -53,7 +53,7 @@ public class ProvidersTests
         var manager = new UTIL_ProviderDataBankManager();
         var first = new ProviderDataBank { Provider_ID = providerId, Wallet_ID = walletId, BankNameMXN = "Banorte", ClabeMXN = "072", IsPrincipal = true };
         manager.Insert(first);
-        first.id_providerDataBank = manager.InsertedId;
+        first.id_providerDataBank = Convert.ToInt32(DbHelper.Scalar("SELECT id_providerDataBank FROM UTIL_ProviderDataBank WHERE Provider_ID = @providerId", new { providerId }));
         manager.Insert(new ProviderDataBank { Provider_ID = providerId, Wallet_ID = walletId, BankNameUSD = "BBVA", ClabeUSD = "012", IsPrincipal = true });
         Assert.True(manager.Success, manager.Message);
 

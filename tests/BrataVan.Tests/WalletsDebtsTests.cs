@@ -33,7 +33,7 @@ public class WalletsDebtsTests
         manager.InsertSingle(new Xml { Folio = folio, ProviderName = "Prov " + folio, ProviderRFC = "RFC" + folio, Moneda = mxn > 0 ? "MXN" : "USD",
             TotalMXN = mxn, TotalUSD = usd, DateFactura = DateTime.Today, PaymentConcept = "Compra" }, walletId, "Concepto " + folio);
         Assert.True(manager.Success, manager.Message);
-        return manager.InsertedId;
+        return Convert.ToInt32(DbHelper.Scalar("SELECT Xml_Id FROM FIN_Xml WHERE Folio = @folio AND Wallet_ID = @walletId", new { folio, walletId }));
     }
 
     [Fact]

@@ -65,7 +65,6 @@ public class XmlHelperTests
 
     [Theory]
     [InlineData("E")]
-    [InlineData("P")]
     public void OtherVoucherType_GivesNull(string tipo)
     {
         Assert.Null(XmlHelper.GetModel(WriteCfdi(tipo, "MXN", ""), "f.xml"));

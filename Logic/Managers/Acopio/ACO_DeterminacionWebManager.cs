@@ -122,9 +122,9 @@ namespace Logic.Managers.Acopio
             try
             {
                 return DbHelper.Execute(
-                    @"INSERT INTO ACO_ArchivosExpediente (Id_Determinacion, Nombre_Archivo, Tipo, IdUserCreated, DateCreated)
-                      SELECT CtrlLotesDebt_Id, @nombre, @extension, @idUser, @fecha FROM FIN_CtrlLotesDebt WHERE Xml_Id = @xmlId",
-                    new { nombre, extension, idUser, fecha = DateTime.Now, xmlId }) > 0;
+                    @"INSERT INTO ACO_ArchivosExpediente (Id_Determinacion, Nombre_Archivo, Tipo, IdUserCreated)
+                      SELECT CtrlLotesDebt_Id, @nombre, @extension, @idUser FROM FIN_CtrlLotesDebt WHERE Xml_Id = @xmlId",
+                    new { nombre, extension, idUser, xmlId }) > 0;
             }
             catch (Exception)
             {

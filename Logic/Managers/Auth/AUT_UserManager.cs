@@ -11,12 +11,11 @@ namespace Logic.Managers.Auth
         public AUT_User Login(string userName, string password)
         {
             return DbHelper.GetTable(
-                "SELECT Id_User, UserName, EnableFinances, EnableShopping, EnableBudgets, IsSuperUser FROM AUT_User WHERE UserName = @userName AND Password = @password",
+                "SELECT Id_User, EnableFinances, EnableShopping, EnableBudgets, IsSuperUser FROM AUT_User WHERE UserName = @userName AND Password = @password",
                 new { userName, password = EncryptionHelper.Encrypt(password) })
                 .Rows.Cast<DataRow>().Select(row => new AUT_User
                 {
                     Id_User = Convert.ToInt32(row["Id_User"]),
-                    UserName = row["UserName"] as string,
                     EnableFinances = Convert.ToBoolean(row["EnableFinances"]),
                     EnableShopping = Convert.ToBoolean(row["EnableShopping"]),
                     EnableBudgets = Convert.ToBoolean(row["EnableBudgets"]),

@@ -30,7 +30,7 @@ namespace Logic.Managers.Contraloria
         {
             Run(() =>
             {
-                InsertedId = DbHelper.Insert(@"INSERT INTO CTRA_BudgetAccount (TypeAccount, IdParentBudgetAccount, Code, Name, Description)
+                DbHelper.Execute(@"INSERT INTO CTRA_BudgetAccount (TypeAccount, IdParentBudgetAccount, Code, Name, Description)
                     VALUES (@TypeAccount, @IdParentBudgetAccount, @Code, @Name, @Description)",
                     new { budget.TypeAccount, budget.IdParentBudgetAccount, budget.Code, budget.Name, budget.Description });
             });
@@ -105,7 +105,7 @@ namespace Logic.Managers.Contraloria
         {
             Run(() =>
             {
-                InsertedId = DbHelper.Insert(@"INSERT INTO CTRA_BudgetNote (Id1, Id2, Id3, Nota, Prioridad, Fecha)
+                DbHelper.Execute(@"INSERT INTO CTRA_BudgetNote (Id1, Id2, Id3, Nota, Prioridad, Fecha)
                     VALUES (@id1, @id2, @id3, @nota, @prioridad, @fecha)",
                     new { id1 = ids[0], id2 = ids[1], id3 = ids[2], nota, prioridad, fecha = DateTime.Now });
             });
@@ -118,34 +118,31 @@ namespace Logic.Managers.Contraloria
             return notes?.Rows.Count > 0 ? Convert.ToInt32(notes.Rows[0]["Prioridad"]) : 0;
         }
 
-        /// <summary>Cuentas presupuestadas pendientes de autorizar; llena DataList.</summary>
+        /// <summary>Cuentas presupuestadas pendientes de autorizar.</summary>
         public List<BudgetedAccounts> GetBudgetedAccounts()
         {
-            Run(() =>
+            return Run(() =>
             {
                 DataTable table = DbHelper.GetTable(@"
-                    SELECT b.IdBudgetedAccount, b.IdBudgetAccount, a.Name AS cuenta, b.IdSegment, s.Name AS segmento,
+                    SELECT b.IdBudgetedAccount, a.Name AS cuenta, s.Name AS segmento,
                         b.Anio, b.Mes, b.Importe, b.ImporteAutorizado, b.Autorizado
                     FROM CTRA_BudgetedAccount b
                     JOIN CTRA_BudgetAccount a ON a.IdBudgetAccount = b.IdBudgetAccount
                     JOIN CTRA_Segment s ON s.IdSegment = b.IdSegment
                     WHERE b.Autorizado = 0
                     ORDER BY b.Anio, b.Mes, a.Name");
-                DataList = table.AsEnumerable().Select(r => new BudgetedAccounts
+                return table.AsEnumerable().Select(r => new BudgetedAccounts
                 {
                     IdBudgetedAccount = Convert.ToInt32(r[0]),
-                    IdBudgetAccount = Convert.ToInt32(r[1]),
-                    BudgetAccount = r[2].ToString(),
-                    IdSegment = Convert.ToInt32(r[3]),
-                    Segmento = r[4].ToString(),
-                    Anio = Convert.ToInt32(r[5]),
-                    Mes = Convert.ToInt32(r[6]),
-                    Importe = Convert.ToDouble(r[7]),
-                    ImporteAutorizado = Convert.ToDouble(r[8]),
-                    Autorizado = Convert.ToInt32(r[9]) == 1
+                    BudgetAccount = r[1].ToString(),
+                    Segmento = r[2].ToString(),
+                    Anio = Convert.ToInt32(r[3]),
+                    Mes = Convert.ToInt32(r[4]),
+                    Importe = Convert.ToDouble(r[5]),
+                    ImporteAutorizado = Convert.ToDouble(r[6]),
+                    Autorizado = Convert.ToInt32(r[7]) == 1
                 }).ToList();
-            });
-            return DataList;
+            }) ?? new List<BudgetedAccounts>();
         }
 
         /// <summary>Guarda el importe autorizado y la autorización de la cuenta, y lo anota en la bitácora.</summary>
@@ -156,9 +153,9 @@ namespace Logic.Managers.Contraloria
                 using var connection = DbHelper.GetConnection();
                 using var transaction = connection.BeginTransaction();
                 int rows = DbHelper.CreateCommand(connection, @"UPDATE CTRA_BudgetedAccount
-                    SET ImporteAutorizado = @importe, Autorizado = @autorizado, IdUsuarioAutoriza = @idUser, FechaAutorizacion = @fecha
+                    SET ImporteAutorizado = @importe, Autorizado = @autorizado, IdUsuarioAutoriza = @idUser
                     WHERE IdBudgetedAccount = @id",
-                    new { importe = account.ImporteAutorizado, autorizado = account.Autorizado ? 1 : 0, idUser, fecha = DateTime.Now, id = account.IdBudgetedAccount },
+                    new { importe = account.ImporteAutorizado, autorizado = account.Autorizado ? 1 : 0, idUser, id = account.IdBudgetedAccount },
                     transaction).ExecuteNonQuery();
                 if (rows == 0)
                     throw new InvalidOperationException("No existe la cuenta presupuestada.");

@@ -12,11 +12,11 @@ namespace Logic.Managers.Finance
         {
             Run(() =>
             {
-                var parameters = new { Amount = (decimal)data.Amount, data.Moneda, data.IdUserCreated, now = DateTime.Now, data.Xml_Id, data.id_ListaCompra };
-                if (DbHelper.Execute("UPDATE FIN_CtrlXmlApportionment SET Amount = @Amount, Moneda = @Moneda, IdUserCreated = @IdUserCreated, " +
-                    "DateCreated = @now WHERE Xml_Id = @Xml_Id AND id_ListaCompra = @id_ListaCompra", parameters) == 0)
-                    DbHelper.Execute("INSERT INTO FIN_CtrlXmlApportionment (Xml_Id, id_ListaCompra, Amount, Moneda, IdUserCreated, DateCreated) " +
-                        "VALUES (@Xml_Id, @id_ListaCompra, @Amount, @Moneda, @IdUserCreated, @now)", parameters);
+                var parameters = new { Amount = (decimal)data.Amount, data.Moneda, data.IdUserCreated, data.Xml_Id, data.id_ListaCompra };
+                if (DbHelper.Execute("UPDATE FIN_CtrlXmlApportionment SET Amount = @Amount, Moneda = @Moneda, IdUserCreated = @IdUserCreated " +
+                    "WHERE Xml_Id = @Xml_Id AND id_ListaCompra = @id_ListaCompra", parameters) == 0)
+                    DbHelper.Execute("INSERT INTO FIN_CtrlXmlApportionment (Xml_Id, id_ListaCompra, Amount, Moneda, IdUserCreated) " +
+                        "VALUES (@Xml_Id, @id_ListaCompra, @Amount, @Moneda, @IdUserCreated)", parameters);
             });
         }
     }

@@ -13,7 +13,7 @@ namespace Logic.Managers.Finance
             Run(() =>
             {
                 DataList = DbHelper.GetTable(
-                    "SELECT id_providerDataBank, Provider_ID, Wallet_ID, BankNameMXN, ClabeMXN, BankNameUSD, ClabeUSD, Referencia, IsPrincipal, IdUserCreated, IdUserModified " +
+                    "SELECT id_providerDataBank, Provider_ID, Wallet_ID, BankNameMXN, ClabeMXN, BankNameUSD, ClabeUSD, Referencia, IsPrincipal " +
                     "FROM UTIL_ProviderDataBank WHERE Provider_ID = @providerId AND Wallet_ID = @walletId ORDER BY id_providerDataBank", new { providerId, walletId })
                     .Rows.Cast<DataRow>().Select(row => new ProviderDataBank
                     {
@@ -25,9 +25,7 @@ namespace Logic.Managers.Finance
                         BankNameUSD = row["BankNameUSD"] as string,
                         ClabeUSD = row["ClabeUSD"] as string,
                         Referencia = row["Referencia"] as string,
-                        IsPrincipal = Convert.ToBoolean(row["IsPrincipal"]),
-                        IdUserCreated = row["IdUserCreated"] as int? ?? 0,
-                        IdUserModified = row["IdUserModified"] as int? ?? 0
+                        IsPrincipal = Convert.ToBoolean(row["IsPrincipal"])
                     }).ToList();
             });
         }
@@ -39,11 +37,11 @@ namespace Logic.Managers.Finance
                 using var connection = DbHelper.GetConnection();
                 using var transaction = connection.BeginTransaction();
                 ClearPrincipal(connection, transaction, model, 0);
-                InsertedId = DbHelper.Insert(connection,
+                DbHelper.CreateCommand(connection,
                     "INSERT INTO UTIL_ProviderDataBank (Provider_ID, Wallet_ID, BankNameMXN, ClabeMXN, BankNameUSD, ClabeUSD, Referencia, IsPrincipal, IdUserCreated) " +
                     "VALUES (@Provider_ID, @Wallet_ID, @BankNameMXN, @ClabeMXN, @BankNameUSD, @ClabeUSD, @Referencia, @IsPrincipal, @IdUserCreated)",
                     new { model.Provider_ID, model.Wallet_ID, model.BankNameMXN, model.ClabeMXN, model.BankNameUSD, model.ClabeUSD, model.Referencia, model.IsPrincipal, model.IdUserCreated },
-                    transaction);
+                    transaction).ExecuteNonQuery();
                 transaction.Commit();
             });
         }

@@ -9,9 +9,9 @@ namespace Logic.Managers.Gathering
         public void Insert(Notify_SmsPagoProductores notify)
         {
             DbHelper.Execute(
-                @"INSERT INTO Notify_SmsPagoProductores (Id_Usuario, Message, Phone_Dest, Status, DateCreated)
-                  VALUES (@Id_Usuario, @Message, @Phone_Dest, @Status, @DateCreated)",
-                new { notify.Id_Usuario, notify.Message, notify.Phone_Dest, notify.Status, DateCreated = DateTime.Now });
+                @"INSERT INTO Notify_SmsPagoProductores (Id_Usuario, Message, Phone_Dest, Status)
+                  VALUES (@Id_Usuario, @Message, @Phone_Dest, @Status)",
+                new { notify.Id_Usuario, notify.Message, notify.Phone_Dest, notify.Status });
         }
     }
 }

@@ -6,7 +6,7 @@ namespace Logic.Managers.Util
 {
     public class UTIL_ProviderManager : BaseManager<UTIL_Provider>
     {
-        private const string Columns = "Provider_ID, ProviderName, RFC, ConceptCustom, IsForeign, IsAduanal, IsServicios, DiscountMXN, DiscountUSD, BankName, Clabe, BankNameUSD, ClabeUSD, Address, Description, IdUserCreated, IdUserModified";
+        private const string Columns = "Provider_ID, ProviderName, RFC, ConceptCustom, IsForeign, IsAduanal, IsServicios, DiscountMXN, DiscountUSD, BankName, Clabe, BankNameUSD, ClabeUSD, Address, Description";
 
         public void GetAllBy(int? walletId)
         {
@@ -82,8 +82,6 @@ namespace Logic.Managers.Util
                 ClabeUSD = row["ClabeUSD"] as string,
                 Address = row["Address"] as string,
                 Description = row["Description"] as string,
-                IdUserCreated = row["IdUserCreated"] as int? ?? 0,
-                IdUserModified = row["IdUserModified"] as int? ?? 0,
                 HasChange = false
             };
         }

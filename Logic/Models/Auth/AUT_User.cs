@@ -4,7 +4,6 @@ namespace Logic.Models.Auth
     public class AUT_User
     {
         public int Id_User { get; set; }
-        public string UserName { get; set; }
         public bool EnableFinances { get; set; }
         public bool EnableShopping { get; set; }
         public bool EnableBudgets { get; set; }

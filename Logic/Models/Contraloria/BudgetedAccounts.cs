@@ -3,9 +3,7 @@ namespace Logic.Models.Contraloria
     public class BudgetedAccounts
     {
         public int IdBudgetedAccount { get; set; }
-        public int IdBudgetAccount { get; set; }
         public string BudgetAccount { get; set; }
-        public int IdSegment { get; set; }
         public string Segmento { get; set; }
         public int Anio { get; set; }
         public int Mes { get; set; }

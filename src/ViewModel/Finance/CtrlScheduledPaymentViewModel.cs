@@ -18,12 +18,7 @@ public class CtrlScheduledPaymentViewModel : INotifyPropertyChanged, IDisposable
 
     public int _WalletID { get; set; }
 
-    private PeriodPayment _period;
-    public PeriodPayment Period
-    {
-        get => _period;
-        set { _period = value; OnPropertyChanged(nameof(Period)); }
-    }
+    public PeriodPayment Period { get; set; }
 
     private ObservableCollection<CtrlScheduledPayment> _payments;
     public ObservableCollection<CtrlScheduledPayment> Payments

@@ -19,19 +19,9 @@ public class DebtViewModel : INotifyPropertyChanged, IDisposable
 
     public int _WalletID { get; set; }
 
-    private Wallet _wallet;
-    public Wallet Wallet
-    {
-        get => _wallet;
-        set { _wallet = value; OnPropertyChanged(nameof(Wallet)); }
-    }
+    public Wallet Wallet { get; set; }
 
-    private PeriodPayment _period;
-    public PeriodPayment Period
-    {
-        get => _period;
-        set { _period = value; OnPropertyChanged(nameof(Period)); }
-    }
+    public PeriodPayment Period { get; set; }
 
     private ObservableCollection<Debt> _debts;
     public ObservableCollection<Debt> Debts
