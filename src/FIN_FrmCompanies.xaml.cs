@@ -44,8 +44,8 @@ public partial class FIN_FrmCompanies : Window
     private void Button_Click(object sender, RoutedEventArgs e)
     {
         var clickedButton = sender as System.Windows.Controls.Button;
-        // Both buttons in each company template route here with IdCompany in Tag; a null Tag
-        // converts to 0.
+        // Both buttons of each company carry its Id_Empresa in Tag and are enabled only when the
+        // user's roles enable that company.
         var tagValue = Convert.ToInt32(clickedButton.Tag); // Obtiene el valor del Tag
 
         FIN_FrmWallets frmWallets = new FIN_FrmWallets();
