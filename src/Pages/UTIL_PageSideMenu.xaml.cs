@@ -1,5 +1,6 @@
 using BrataVan.Views.Contraloria;
-using BrataVan.Views.Gathering;
+using Logic.Managers.Auth;
+using Logic.Models.Auth;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -13,6 +14,9 @@ namespace BrataVan.Pages
         {
             InitializeComponent();
             _IdUsuario = idUsuario;
+            var user = new AUT_UserManager().GetUser(idUsuario) ?? new AUT_User();
+            if (user.IsSuperUser) user.EnableFinances = user.EnableBudgets = true;
+            DataContext = user;
         }
 
         private void Menu_Click(object sender, RoutedEventArgs e)
@@ -33,9 +37,6 @@ namespace BrataVan.Pages
                     break;
                 case "5":
                     new CTRA_FrmDepartmentBudget().Show();
-                    break;
-                case "6":
-                    new ACO_FrmDownloadDeterminations().Show();
                     break;
             }
         }

@@ -12,7 +12,7 @@ public class AuthTests
         new { name, password = EncryptionHelper.Encrypt("Clave#1"), yes = true });
 
     [Fact]
-    public void Login_GivesUserAndAreaFlags_AndRefusesWrongPassword()
+    public void LoginAndGetUser_GiveUserAndAreaFlags_AndLoginRefusesWrongPassword()
     {
         var name = "ana." + Guid.NewGuid();
         var id = NewUser(name);
@@ -20,6 +20,8 @@ public class AuthTests
 
         var user = manager.Login(name, "Clave#1");
         Assert.Equal((id, true, false, true, false), (user.Id_User, user.EnableFinances, user.EnableShopping, user.EnableBudgets, user.IsSuperUser));
+        var byId = manager.GetUser(id);
+        Assert.Equal((name, true, true, false), (byId.UserName, byId.EnableFinances, byId.EnableBudgets, byId.IsSuperUser));
         Assert.Null(manager.Login(name, "clave#1"));
         Assert.NotEqual("Clave#1", EncryptionHelper.Encrypt("Clave#1"));
     }

@@ -10,9 +10,20 @@ namespace Logic.Managers.Auth
         /// <summary>El usuario con ese nombre y contraseña; null si no coinciden.</summary>
         public AUT_User Login(string userName, string password)
         {
+            return GetUser("UserName = @userName AND Password = @password", new { userName, password = EncryptionHelper.Encrypt(password) });
+        }
+
+        /// <summary>El usuario con ese id y sus permisos por área; null si no existe.</summary>
+        public AUT_User GetUser(int idUser)
+        {
+            return GetUser("Id_User = @idUser", new { idUser });
+        }
+
+        private static AUT_User GetUser(string where, object parameters)
+        {
             return DbHelper.GetTable(
-                "SELECT Id_User, UserName, EnableFinances, EnableShopping, EnableBudgets, IsSuperUser FROM AUT_User WHERE UserName = @userName AND Password = @password",
-                new { userName, password = EncryptionHelper.Encrypt(password) })
+                "SELECT Id_User, UserName, EnableFinances, EnableShopping, EnableBudgets, IsSuperUser FROM AUT_User WHERE " + where,
+                parameters)
                 .Rows.Cast<DataRow>().Select(row => new AUT_User
                 {
                     Id_User = Convert.ToInt32(row["Id_User"]),

@@ -50,6 +50,12 @@ namespace BrataVan.Views.Gathering
 
         private void RefreshButton_Click(object sender, RoutedEventArgs e)
         {
+            MainWindow_Loaded(sender, e);
+        }
+
+        private void DownloadButton_Click(object sender, RoutedEventArgs e)
+        {
+            new ACO_FrmDownloadDeterminations { _IdUsuario = _IdUsuario, _WalletID = _WalletID }.Show();
         }
     }
 }
