@@ -64,7 +64,17 @@ namespace BrataVan.Pages
 
         private void btnDescuentosProductor_Click(object sender, RoutedEventArgs e)
         {
-            new FIN_FrmCostoDescProductor().ShowDialog();
+            DataRowView row = SelectedDetermination();
+            if (row == null)
+            {
+                return;
+            }
+            var lotes = new CostoGeneralManager().GetAllBy(Convert.ToInt32(row["CtrlLotesDebt_Id"])).Select(c => c.Id_Palletizado).ToList();
+            string lote = ACO_InputBox.Show("Descuentos al productor", "Lote de la determinación (" + string.Join(", ", lotes) + "):");
+            if (int.TryParse(lote, out int idPalletizado) && lotes.Contains(idPalletizado))
+            {
+                new FIN_FrmCostoDescProductor(idPalletizado).ShowDialog();
+            }
         }
 
         private void btnArchivos_Click(object sender, RoutedEventArgs e)

@@ -39,8 +39,9 @@ namespace BrataVan.ViewModel.Finance
         /// </summary>
         private string _connectionString = ConfigurationManager.ConnectionStrings["AgroExportConnection"].ToString();
 
-        public FIN_CostoDescProductorViewModel()
+        public FIN_CostoDescProductorViewModel(int idPalletizado)
 		{
+			_IdPalletizado = idPalletizado;
 			CostosDescProductores = new ObservableCollection<Costos_DescProductor>();
 			SeedData();
 			InsertCommand = new RelayCommandHelper(Insert);

@@ -8,10 +8,10 @@ namespace BrataVan.Views.Finance
     /// </summary>
     public partial class FIN_FrmCostoDescProductor : Window
     {
-        public FIN_FrmCostoDescProductor()
+        public FIN_FrmCostoDescProductor(int idPalletizado)
         {
             InitializeComponent();
-            DataContext = new FIN_CostoDescProductorViewModel();
+            DataContext = new FIN_CostoDescProductorViewModel(idPalletizado);
         }
     }
 }
