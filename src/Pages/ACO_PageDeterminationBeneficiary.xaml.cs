@@ -114,8 +114,15 @@ namespace BrataVan.Pages
             string carpeta = ACO_InputBox.Show("Determinación", "Carpeta donde guardar el PDF de la determinación:");
             if (!string.IsNullOrWhiteSpace(carpeta))
             {
-                var tablas = _DeterminacionWebManager.GetTablasDeterminacion(Convert.ToInt32(row["CtrlLotesDebt_Id"]));
-                MessageBox.Show(ExcelFlujoEfectivoHelper.ExportarDeterminacion(tablas, carpeta));
+                try
+                {
+                    var tablas = _DeterminacionWebManager.GetTablasDeterminacion(Convert.ToInt32(row["CtrlLotesDebt_Id"]));
+                    MessageBox.Show(ExcelFlujoEfectivoHelper.ExportarDeterminacion(tablas, carpeta));
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Error al crear el archivo: " + ex.Message);
+                }
             }
         }
 

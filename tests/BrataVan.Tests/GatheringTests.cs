@@ -81,7 +81,10 @@ public class GatheringTests
         Assert.Equal(1000m, tablas[1].Rows[0]["TOTAL"]);
         Assert.Equal(new object[] { -50m, 0m }, tablas[0].AsEnumerable().Select(r => r["INCIDENCIAS"]));
         Assert.Equal(new[] { 1000m, 10m, -50m, 50m, 30m, 900m }, tablas[2].AsEnumerable().Select(r => r.Field<decimal>("IMPORTE")));
-        Assert.Equal(50m, tablas[4].Rows[0]["IMPORTE"]);
+        Assert.Equal((50m, "01/03/2025"), (tablas[4].Rows[0]["IMPORTE"], tablas[4].Rows[0]["FECHA"]));
+        int sinIncidencias = Determination(Wallet(), new DateTime(2025, 3, 10), "");
+        Bonus(Lot(sinIncidencias, 100), "Calidad", 10, 1);
+        Assert.Equal(new[] { 1, 1 }, manager.GetTablasDeterminacion(sinIncidencias).Skip(3).Select(t => t.Rows.Count));
         var row = manager.GetDeterminacionesBeneficiario(wallet).Rows.Cast<DataRow>().Single();
         Assert.Equal((det, xml, "Huertas SA"), (Convert.ToInt32(row["CtrlLotesDebt_Id"]), Convert.ToInt32(row["Xml_Id"]), row["Beneficiario"]));
     }

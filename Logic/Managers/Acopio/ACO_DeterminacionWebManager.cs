@@ -172,7 +172,9 @@ namespace Logic.Managers.Acopio
 
         /// <summary>
         /// Las cinco tablas de la hoja DETERMINACIÓN en el orden de ExportarDeterminacion: lotes (B:S), resumen de lotes
-        /// (L:Q), categorías de pago (T:U), incidencias (D:F) y bonificaciones (H:Q).
+        /// (L:Q), categorías de pago (T:U), incidencias (D:F) y bonificaciones (H:Q). Con bonificaciones y sin incidencias, éstas
+        /// llevan una fila en cero para que las bonificaciones no tomen su lugar; la fecha de las bonificaciones va como texto
+        /// dd/MM/yyyy, porque la hoja sólo da formato de fecha a la columna B.
         /// </summary>
         public List<DataTable> GetTablasDeterminacion(int idDeterminacion)
         {
@@ -228,8 +230,20 @@ namespace Logic.Managers.Acopio
                   FROM ACO_BonificacionesLote b JOIN Costo_General g ON g.Id_Palletizado = b.Id_Palletizado
                   WHERE g.CtrlLotesDebt_Id = @idDeterminacion ORDER BY g.Id_Palletizado, b.Id_BonificacionLote",
                 new { idDeterminacion });
+            if (incidencias.Rows.Count == 0 && bonificaciones.Rows.Count > 0)
+            {
+                incidencias.Rows.Add(DBNull.Value, "SIN INCIDENCIAS", 0m);
+            }
+            var bonos = bonificaciones.Clone();
+            bonos.Columns["FECHA"].DataType = typeof(string);
+            foreach (DataRow row in bonificaciones.Rows)
+            {
+                var valores = row.ItemArray;
+                valores[0] = ((DateTime)valores[0]).ToString("dd/MM/yyyy");
+                bonos.Rows.Add(valores);
+            }
 
-            return new List<DataTable> { lotes, resumen, categorias, incidencias, bonificaciones };
+            return new List<DataTable> { lotes, resumen, categorias, incidencias, bonos };
         }
 
         public static bool LoteBelongsToDetermination(int idDetermination, int lote)
