@@ -112,7 +112,7 @@ namespace BrataVan.Helpers
                 worksheet.Cells[rowInit, 10].Value = determination.TotalPagar;
                 rowInit++;
                 worksheet.Cells[rowInit, 9].Value = "BASURA";
-                worksheet.Cells[rowInit, 10].Value = determination.TotalPagar;
+                worksheet.Cells[rowInit, 10].Value = costos_generales.Sum(c => c.DiscountTrash);
                 rowInit++;
                 worksheet.Cells[rowInit, 9].Value = "TOTAL A PAGAR";
                 worksheet.Cells[rowInit, 10].Value = determination.TotalPagarDescuento;

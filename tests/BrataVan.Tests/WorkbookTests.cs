@@ -125,6 +125,7 @@ public class WorkbookTests
         var sheet = book.Workbook.Worksheets[0];
         Assert.StartsWith("Agro-Mich - Cartera fruta al ", sheet.Cells["A1"].Text);
         Assert.Equal(new object[] { id.ToString(), "Juan", "El Alto", "Uruapan", 1200d }, Assert.Single(Rows(sheet, 2, id.ToString()))[1..6]);
+        Assert.Equal(5d, Assert.Single(Rows(sheet, 9, "BASURA"))[9]);
         Assert.Equal(900d, Assert.Single(Rows(sheet, 9, "TOTAL A PAGAR"))[9]);
     }
 
