@@ -251,7 +251,7 @@ CREATE TABLE CONTPAQ_CustomerDocument (
 
 -- Issue 5: acopio (determinaciones de fruta, lotes, incidencias, bonificaciones, archivos, órdenes de trámite)
 
--- Determinación de pago de fruta de una cartera; Xml_Id es la factura del beneficiario y Ruta_Expediente su carpeta
+-- Determinación de pago de fruta de una cartera; Xml_Id es la factura del beneficiario
 CREATE TABLE FIN_CtrlLotesDebt (
     CtrlLotesDebt_Id serial PRIMARY KEY,
     Wallet_ID int NOT NULL REFERENCES FIN_Wallet (Wallet_ID),
@@ -259,8 +259,7 @@ CREATE TABLE FIN_CtrlLotesDebt (
     Fecha timestamp NOT NULL,
     Description varchar(1000),
     TotalPagar numeric(18,2) NOT NULL DEFAULT 0,
-    TotalPagarDescuento numeric(18,2) NOT NULL DEFAULT 0,
-    Ruta_Expediente varchar(300)
+    TotalPagarDescuento numeric(18,2) NOT NULL DEFAULT 0
 );
 
 -- Lotes (paletizados) de una determinación con sus pesadas, descuentos e importes

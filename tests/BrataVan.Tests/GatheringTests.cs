@@ -18,7 +18,7 @@ public class GatheringTests
     static int Wallet() => DbHelper.Insert("INSERT INTO FIN_Wallet (Name, Id_Empresa) VALUES ('Fruta', 1)");
 
     static int Determination(int walletId, DateTime fecha, string description, int? xmlId = null) => DbHelper.Insert(
-        "INSERT INTO FIN_CtrlLotesDebt (Wallet_ID, Xml_Id, Fecha, Description, TotalPagar, TotalPagarDescuento, Ruta_Expediente) VALUES (@walletId, @xmlId, @fecha, @description, 1000, 900, 'C:/exp')",
+        "INSERT INTO FIN_CtrlLotesDebt (Wallet_ID, Xml_Id, Fecha, Description, TotalPagar, TotalPagarDescuento) VALUES (@walletId, @xmlId, @fecha, @description, 1000, 900)",
         new { walletId, xmlId, fecha, description });
 
     static int Lot(int determinationId, double total)
@@ -134,7 +134,7 @@ public class GatheringTests
         Assert.Equal(new List<int> { det, provider }, ids);
         Assert.Equal(("ine.pdf", "C:/p", "Validado"), (file["Nombre_Archivo"], file["Ruta_Archivo"], file["Validacion"]));
         Assert.Equal(("acta", ".pdf"), (extra["Nombre de Archivo"], extra["Tipo"]));
-        Assert.Equal("C:/exp", ACO_DeterminacionWebManager.GetPathFileBeneficiary(xml));
+        Assert.Equal("expedientes", ACO_DeterminacionWebManager.GetPathFileBeneficiary());
         Assert.False(manager.InsertFileExtra("acta", -1, 7, ".pdf"));
     }
 

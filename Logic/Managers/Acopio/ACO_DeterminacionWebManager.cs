@@ -1,3 +1,4 @@
+using System.Configuration;
 using System.Data;
 using System.IO;
 using Logic.Database;
@@ -287,10 +288,10 @@ namespace Logic.Managers.Acopio
             return table.Rows.Count == 0 ? new List<int>() : new List<int> { Convert.ToInt32(table.Rows[0][0]), Convert.ToInt32(table.Rows[0][1]) };
         }
 
-        /// <summary>Carpeta del expediente del beneficiario de la factura.</summary>
-        public static string GetPathFileBeneficiary(int xmlId)
+        /// <summary>Carpeta de los archivos extra de los expedientes: el ajuste ExpedientesDeterminaciones.</summary>
+        public static string GetPathFileBeneficiary()
         {
-            return DbHelper.Scalar("SELECT Ruta_Expediente FROM FIN_CtrlLotesDebt WHERE Xml_Id = @xmlId", new { xmlId }) as string;
+            return ConfigurationManager.AppSettings["ExpedientesDeterminaciones"];
         }
     }
 }

@@ -120,7 +120,7 @@ namespace BrataVan.Views.Finance
         }
 
         /// <summary>
-        /// Copies the chosen file into the beneficiary folder, overwriting any file with the same
+        /// Copies the chosen file into the ExpedientesDeterminaciones folder, overwriting any file with the same
         /// name, then records it. The name is stored without its extension and the extension is
         /// stored separately, which matches how btnSeeFilesExpediente rebuilds the path.
         /// </summary>
@@ -134,7 +134,7 @@ namespace BrataVan.Views.Finance
             string path="" ;
 
             // The folder is looked up even when the dialog was cancelled.
-            path = ACO_DeterminacionWebManager.GetPathFileBeneficiary(xml_id); // Obtener la ruta desde GetPathFileBeneficiary el cual se asigno en el constructor del Id_xml
+            path = ACO_DeterminacionWebManager.GetPathFileBeneficiary(); // Obtener la ruta desde GetPathFileBeneficiary, la carpeta que lee btnSeeFilesExpediente
 
             if (result == true)
             {
