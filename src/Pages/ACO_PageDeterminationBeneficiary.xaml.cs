@@ -25,7 +25,7 @@ namespace BrataVan.Pages
         private ACO_DeterminacionWebManager _DeterminacionWebManager = new ACO_DeterminacionWebManager();
 
         /// <summary>
-        /// The caller sets _IdCompany and _WalletID after construction; the list loads when the page loads.
+        /// Quien la crea fija _IdCompany y _WalletID después de construirla; la lista se llena al cargar la página.
         /// </summary>
         public ACO_PageDeterminationBeneficiary(int idUsuario)
         {
