@@ -53,11 +53,18 @@ namespace Logic.Managers
             });
         }
 
+        /// <summary>Si el periodo borrado era el actual, el de id más alto que queda en su cartera pasa a serlo.</summary>
         public void Delete(int periodPaymentId)
         {
             Run(() =>
             {
-                DbHelper.Execute("DELETE FROM FIN_PeriodPayment WHERE PeriodPayment_ID = @periodPaymentId", new { periodPaymentId });
+                using var connection = DbHelper.GetConnection();
+                using var transaction = connection.BeginTransaction();
+                DbHelper.CreateCommand(connection, "UPDATE FIN_PeriodPayment SET IsActual = @IsActual WHERE PeriodPayment_ID = (SELECT MAX(p.PeriodPayment_ID) FROM FIN_PeriodPayment p " +
+                    "JOIN FIN_PeriodPayment d ON d.Wallet_ID = p.Wallet_ID WHERE d.PeriodPayment_ID = @periodPaymentId AND d.IsActual = @IsActual AND p.PeriodPayment_ID <> @periodPaymentId)",
+                    new { IsActual = true, periodPaymentId }, transaction).ExecuteNonQuery();
+                DbHelper.CreateCommand(connection, "DELETE FROM FIN_PeriodPayment WHERE PeriodPayment_ID = @periodPaymentId", new { periodPaymentId }, transaction).ExecuteNonQuery();
+                transaction.Commit();
             });
         }
 

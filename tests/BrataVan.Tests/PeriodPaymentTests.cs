@@ -10,7 +10,7 @@ public class PeriodPaymentTests
     private static int NewWallet() => DbHelper.Insert("INSERT INTO FIN_Wallet (Name, Id_Empresa) VALUES ('Cartera nacional', 1)");
 
     [Fact]
-    public void Insert_MakesNewPeriodTheOnlyCurrent_AndUpdateDeleteWork()
+    public void Insert_MakesNewPeriodTheOnlyCurrent_AndUpdateDeleteWork_DeleteHandsCurrentOn()
     {
         var walletId = NewWallet();
         var manager = new FIN_PeriodPaymentManager();
@@ -32,6 +32,7 @@ public class PeriodPaymentTests
         manager.Delete(second.PeriodPayment_ID = manager.DataList[1].PeriodPayment_ID);
         manager.GetAllBy(walletId);
         Assert.Equal(new DateTime(2026, 3, 8), Assert.Single(manager.DataList).DateEnd);
+        Assert.True(manager.DataList[0].IsActual);
     }
 
     [Fact]

@@ -120,7 +120,7 @@ namespace BrataVan.ViewModel.Finance
 					HandyControl.Controls.MessageBox.Show("El registro se eliminó correctamente", "-", MessageBoxButton.OK, MessageBoxImage.Information);
 					_allItems.Remove(itemToRemove);
 					// When the deleted period was current, the one with the highest remaining id
-					// takes over, in memory only, and the debt screen is told to reload.
+					// takes over, as the manager did in the database, and the debt screen is told to reload.
 					if (_allItems != null && _allItems.Count() > 0 && itemToRemove.IsActual)
 					{
 						_allItems.OrderByDescending(i => i.PeriodPayment_ID).FirstOrDefault().IsActual = true;
