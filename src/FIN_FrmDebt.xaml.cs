@@ -81,7 +81,9 @@ public partial class FIN_FrmDebt : Window
             MessageBox.Show("La cartera no tiene un periodo de pago actual.", "Información", MessageBoxButton.OK, MessageBoxImage.Information);
             return;
         }
-        ExcelFlujoEfectivoHelper.ExportSaldosExcel(_debtViewModel.Debts.ToList(), _paymentViewModel.Payments.ToList(), _debtViewModel.Wallet, _debtViewModel.Period);
+        var message = ExcelFlujoEfectivoHelper.ExportSaldosExcel(_debtViewModel.Debts.ToList(), _paymentViewModel.Payments.ToList(), _debtViewModel.Wallet, _debtViewModel.Period);
+        if (message != null)
+            MessageBox.Show(message, "Información", MessageBoxButton.OK, MessageBoxImage.Information);
     }
 
     private void btnPagos_Click(object sender, RoutedEventArgs e)
@@ -91,6 +93,8 @@ public partial class FIN_FrmDebt : Window
             MessageBox.Show("La cartera no tiene un periodo de pago actual.", "Información", MessageBoxButton.OK, MessageBoxImage.Information);
             return;
         }
-        ExcelFlujoEfectivoHelper.ExportPagosExcel(_paymentViewModel.Payments.ToList(), _paymentViewModel.Period, _debtViewModel.Wallet);
+        var message = ExcelFlujoEfectivoHelper.ExportPagosExcel(_paymentViewModel.Payments.ToList(), _paymentViewModel.Period, _debtViewModel.Wallet);
+        if (message != null)
+            MessageBox.Show(message, "Información", MessageBoxButton.OK, MessageBoxImage.Information);
     }
 }

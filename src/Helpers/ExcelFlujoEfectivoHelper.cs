@@ -491,11 +491,14 @@ namespace BrataVan.Helpers
             worksheet.Cells[startRow, endRow].Merge = IsBold;
         }
 
+        private static string NoPairedPeriod(Wallet wallet) => $"La cartera {wallet.Name} no tiene un periodo de pago con las mismas fechas.";
+
         /// <summary>
         /// Exports a list of debts to an Excel file and opens it for viewing.
         /// </summary>
         /// <param name="debts">List of debts to export.</param>
-        public static void ExportSaldosExcel(List<Debt> debts, List<CtrlScheduledPayment> payments, Wallet wallet, PeriodPayment periodPayment, double estimatedAmount = 0)
+        /// <returns>null, or the message to show when the paired wallet has no period with the same dates.</returns>
+        public static string ExportSaldosExcel(List<Debt> debts, List<CtrlScheduledPayment> payments, Wallet wallet, PeriodPayment periodPayment, double estimatedAmount = 0)
         {
             ExcelPackage.LicenseContext = LicenseContext.NonCommercial;
 
@@ -513,12 +516,12 @@ namespace BrataVan.Helpers
                 var walletPago = walletManager.Get(2);
 
                 var periodPago = periodManager.Get(walletPago.Wallet_ID, periodPayment.PeriodPayment_ID);
+                if (periodPago == null) return NoPairedPeriod(walletPago);
 
                 List<Debt> debtsPago = debtManager.GetAllBy_v2(walletPago.Wallet_ID);
                 // The paired wallet's scheduled payments are queried with the original wallet's
-                // ID, not the paired wallet's. When the paired period does not exist, an empty
-                // list is used.
-                List<CtrlScheduledPayment> ctrlScheduledPaymentsPago = periodPago != null ? scheduledPaymentManager.GetAllBy_v2(periodPago.PeriodPayment_ID, wallet.Wallet_ID) : new();
+                // ID, not the paired wallet's.
+                List<CtrlScheduledPayment> ctrlScheduledPaymentsPago = scheduledPaymentManager.GetAllBy_v2(periodPago.PeriodPayment_ID, wallet.Wallet_ID);
 
                 GetWorkBookSaldos(excelPackage, debtsPago, ctrlScheduledPaymentsPago, walletPago, periodPago);
             }
@@ -532,9 +535,10 @@ namespace BrataVan.Helpers
                 var walletSaldos = walletManager.Get(1);
 
                 var periodSaldos = periodManager.Get(walletSaldos.Wallet_ID, periodPayment.PeriodPayment_ID);
+                if (periodSaldos == null) return NoPairedPeriod(walletSaldos);
 
                 List<Debt> debtSaldos = debtManager.GetAllBy_v2(walletSaldos.Wallet_ID);
-                List<CtrlScheduledPayment> ctrlScheduledPaymentsSaldos = periodSaldos != null ? scheduledPaymentManager.GetAllBy_v2(periodSaldos.PeriodPayment_ID, wallet.Wallet_ID) : new();
+                List<CtrlScheduledPayment> ctrlScheduledPaymentsSaldos = scheduledPaymentManager.GetAllBy_v2(periodSaldos.PeriodPayment_ID, wallet.Wallet_ID);
 
                 GetWorkBookSaldos(excelPackage, debtSaldos, ctrlScheduledPaymentsSaldos, walletSaldos, periodSaldos);
             }
@@ -557,13 +561,15 @@ namespace BrataVan.Helpers
                 UseShellExecute = true
             };
             Process.Start(processInfo);
+            return null;
         }
 
         /// <summary>
         /// Exports a list of payments to an Excel file and opens it for viewing.
         /// </summary>
         /// <param name="payments">List of payments to export.</param>
-        public static void ExportPagosExcel(List<CtrlScheduledPayment> payments, PeriodPayment period, Wallet wallet, double estimadoPago = 0)
+        /// <returns>null, or the message to show when the paired wallet has no period with the same dates.</returns>
+        public static string ExportPagosExcel(List<CtrlScheduledPayment> payments, PeriodPayment period, Wallet wallet, double estimadoPago = 0)
         {
             ExcelPackage.LicenseContext = LicenseContext.NonCommercial;
 
@@ -581,6 +587,7 @@ namespace BrataVan.Helpers
                 var walletP = walletManager.Get(2);
 
                 var periodP = periodManager.Get(walletP.Wallet_ID, period.PeriodPayment_ID);
+                if (periodP == null) return NoPairedPeriod(walletP);
 
                 // Same pairing as ExportSaldosExcel, and here too the scheduled payments are read
                 // with the original wallet's ID.
@@ -597,6 +604,7 @@ namespace BrataVan.Helpers
                 var walletP = walletManager.Get(1);
 
                 var periodP = periodManager.Get(walletP.Wallet_ID, period.PeriodPayment_ID);
+                if (periodP == null) return NoPairedPeriod(walletP);
 
                 List<CtrlScheduledPayment> scheduledPaymentsP = scheduledPaymentManager.GetAllBy_v2(periodP.PeriodPayment_ID, wallet.Wallet_ID);
 
@@ -621,6 +629,7 @@ namespace BrataVan.Helpers
                 UseShellExecute = true
             };
             Process.Start(processInfo);
+            return null;
         }
 
         /// <summary>

@@ -84,6 +84,9 @@ public class WorkbookTests
         Assert.Equal(new object[] { "Prov " + folio, 300d, "", "Abono" }, Assert.Single(Rows(sheets[1], 2, folio))[2..6]);
         Assert.Equal(new object[] { 200d, 500d }, Rows(sheets[2], 2, paired).Select(r => r[3]).OrderBy(v => v));
         Assert.Single(Rows(sheets[3], 2, paired));
+        // Without a paired period of the same dates the export ends with a message instead of a workbook.
+        Assert.Equal("La cartera Cartera proveedores no tiene un periodo de pago con las mismas fechas.",
+            ExcelFlujoEfectivoHelper.ExportSaldosExcel(new(), new(), new FIN_WalletManager().Get(2), Period(2, new DateTime(2026, 4, 27))));
     }
 
     [Fact]
@@ -102,6 +105,8 @@ public class WorkbookTests
         Assert.Empty(Rows(sheets[0], 3, usd));
         Assert.Equal(new object[] { 90d, 90d, "CITI", "CLABE" + usd }, Assert.Single(Rows(sheets[1], 3, usd))[4..8]);
         Assert.Single(Rows(sheets[2], 3, paired));
+        Assert.Equal("La cartera Proveedores Pago no tiene un periodo de pago con las mismas fechas.",
+            ExcelFlujoEfectivoHelper.ExportPagosExcel(new(), Period(1, new DateTime(2026, 4, 20)), new FIN_WalletManager().Get(1)));
     }
 
     static int Determination(int walletId)
