@@ -24,7 +24,7 @@ namespace BrataVan.Views.Contraloria
         public int currentIndex { get; set; }
         /// <summary>
         /// One slot per drill-down level, indexed as level - 1. GetExpandableData writes the id of
-        /// the expanded account row here, and btnOpenNotes_Click reads the ancestor ids back when
+        /// the expanded row here, and btnOpenNotes_Click reads the ancestor ids back when
         /// opening notes from levels 2 and 3. The list is static, so every instance of this window
         /// shares it.
         /// </summary>
@@ -786,9 +786,8 @@ namespace BrataVan.Views.Contraloria
                             {
                                 if (i == level)
                                 {
-                                    // Segment ids are not recorded in IdsAccounts. Only the two
-                                    // account kinds are.
                                     idSegment = Convert.ToInt32(row["id_departamento"]);
+                                    IdsAccounts[level - 1] = idSegment;
                                 }
                                 else
                                 {
