@@ -203,7 +203,7 @@ CREATE TABLE AUT_EntryRegistration (
     DateEntry timestamp NOT NULL
 );
 
--- Semanas ISO (lunes a domingo) de los años que ofrece el resumen de empresas
+-- Semanas ISO (lunes a domingo) desde el primer año que ofrece el resumen de empresas hasta 2030
 CREATE TABLE UTIL_Week (
     Week_Id serial PRIMARY KEY,
     Year int NOT NULL,
@@ -214,7 +214,7 @@ CREATE TABLE UTIL_Week (
 
 INSERT INTO UTIL_Week (Year, WeekNumber, DateInit, DateEnd)
 SELECT EXTRACT(isoyear FROM d)::int, EXTRACT(week FROM d)::int, d::date, (d + interval '6 days')::date
-FROM generate_series(date '2024-01-01', date '2026-12-28', interval '7 days') AS d;
+FROM generate_series(date '2024-01-01', date '2030-12-23', interval '7 days') AS d;
 
 CREATE TABLE UTIL_ErrorLog (
     ErrorLog_ID serial PRIMARY KEY,
