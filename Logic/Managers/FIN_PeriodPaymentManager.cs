@@ -7,7 +7,7 @@ namespace Logic.Managers
 {
     public class FIN_PeriodPaymentManager : BaseManager<PeriodPayment>
     {
-        private const string Columns = "p.PeriodPayment_ID, p.Wallet_ID, p.DateInit, p.DateEnd, p.WeekNumber, p.IsActual, p.IdUserCreated, p.IdUserModified";
+        private const string Columns = "p.PeriodPayment_ID, p.Wallet_ID, p.DateInit, p.DateEnd, p.WeekNumber, p.IsActual";
 
         public void GetAllBy(int walletId)
         {
@@ -68,7 +68,7 @@ namespace Logic.Managers
             });
         }
 
-        private static DateTime ToDate(object value) => value is DateOnly date ? date.ToDateTime(TimeOnly.MinValue) : Convert.ToDateTime(value);
+        internal static DateTime ToDate(object value) => value is DateOnly date ? date.ToDateTime(TimeOnly.MinValue) : Convert.ToDateTime(value);
 
         private static PeriodPayment Map(DataRow row)
         {
@@ -79,9 +79,7 @@ namespace Logic.Managers
                 DateInit = ToDate(row["DateInit"]),
                 DateEnd = ToDate(row["DateEnd"]),
                 WeekNumber = Convert.ToInt32(row["WeekNumber"]),
-                IsActual = Convert.ToBoolean(row["IsActual"]),
-                IdUserCreated = row["IdUserCreated"] as int? ?? 0,
-                IdUserModified = row["IdUserModified"] as int? ?? 0
+                IsActual = Convert.ToBoolean(row["IsActual"])
             };
         }
     }

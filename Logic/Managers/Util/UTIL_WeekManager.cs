@@ -16,11 +16,9 @@ namespace Logic.Managers.Util
                     .Rows.Cast<DataRow>().Select(row => new UTIL_Week
                     {
                         Week_Id = Convert.ToInt32(row["WeekNumber"]),
-                        IsActual = ToDate(row["DateInit"]) <= today && today <= ToDate(row["DateEnd"])
+                        IsActual = FIN_PeriodPaymentManager.ToDate(row["DateInit"]) <= today && today <= FIN_PeriodPaymentManager.ToDate(row["DateEnd"])
                     }).ToList();
             });
         }
-
-        private static DateTime ToDate(object value) => value is DateOnly date ? date.ToDateTime(TimeOnly.MinValue) : Convert.ToDateTime(value);
     }
 }
