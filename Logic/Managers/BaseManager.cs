@@ -2,7 +2,7 @@ namespace Logic.Managers
 {
     /// <summary>
     /// Resultado común de los managers: cada llamada fija Success y Message, las consultas llenan DataList
-    /// y los Insert fijan InsertedId.
+    /// y los Insert cuyo id lee el programa fijan InsertedId.
     /// </summary>
     public abstract class BaseManager<T>
     {
