@@ -29,6 +29,8 @@ namespace BrataVan
         /// </summary>
         private void dgPeriods_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
+            if (e.EditAction == DataGridEditAction.Commit && e.EditingElement is TextBox txt)
+                txt.GetBindingExpression(TextBox.TextProperty).UpdateSource();
             if (e.Row.Item is PeriodPayment period)
                 Save(period);
         }

@@ -491,6 +491,9 @@ namespace BrataVan.Helpers
             worksheet.Cells[startRow, endRow].Merge = IsBold;
         }
 
+        /// <summary>
+        /// Message shown when the paired wallet has no payment period with the same dates.
+        /// </summary>
         private static string NoPairedPeriod(Wallet wallet) => $"La cartera {wallet.Name} no tiene un periodo de pago con las mismas fechas.";
 
         /// <summary>

@@ -101,7 +101,7 @@ namespace BrataVan.Pages
                 // Rounds up so a partial last page counts, e.g. 31 rows with PageSize 15 gives 3
                 // pages; 0 rows gives 0 pages.
                 this.TotalPages = (int)Math.Ceiling(allOrdenes.Count / (double)PageSize);
-                this.txtTotalPages.Text = allOrdenes.Count.ToString();
+                this.txtTotalPages.Text = TotalPages.ToString();
             }
             this.txtCurrentPage.Text = CurrentPage.ToString();
             // Page N starts at (N - 1) * PageSize, e.g. page 3 skips 30 rows and takes the single
