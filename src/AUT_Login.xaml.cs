@@ -1,5 +1,7 @@
 using BrataVan.Pages;
 using BrataVan.ViewModel.Auth;
+using System.Security.Cryptography;
+using System.Text;
 using System.Windows;
 
 namespace BrataVan;
@@ -17,7 +19,14 @@ public partial class AUT_Login : Window
         /*AUTOCOMPLETADO DE PASSWORD*/
         if (!string.IsNullOrEmpty(Properties.Settings.Default.Password))
         {
-            passwordBox.Password = Properties.Settings.Default.Password;
+            try
+            {
+                passwordBox.Password = Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(Properties.Settings.Default.Password), null, DataProtectionScope.CurrentUser));
+            }
+            // A password saved unencrypted by an earlier version can't be read back, so the box stays empty.
+            catch (Exception ex) when (ex is FormatException || ex is CryptographicException)
+            {
+            }
         }
 
         /*RECUPERA LA OPCIÓN 'RECORDARME' DE 'AJUSTES'*/

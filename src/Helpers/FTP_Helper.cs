@@ -22,10 +22,10 @@ namespace BrataVan.Helpers
         }
 
         // Método para subir un archivo al FTP a partir de una ruta absoluta
-        public void SaveFile(string localFilePath, string rutaFinal)
+        public bool SaveFile(string localFilePath, string rutaFinal)
         {
-            // Every failure, including a bad URI, a missing local file or a server rejection, is
-            // swallowed, so callers get no signal that the upload failed.
+            // Every failure, including a bad URI, a missing local file or a server rejection,
+            // returns false, so callers can tell that the upload failed.
             try
             {
                 // Limpiar la ruta final para asegurarse de que solo contiene el directorio remoto
@@ -53,9 +53,11 @@ namespace BrataVan.Helpers
                 {
                     Console.WriteLine($"Upload complete. Status: {response.StatusDescription}");
                 }
+                return true;
             }
             catch (Exception)
             {
+                return false;
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net.Http;
 using HtmlAgilityPack;
 
@@ -15,9 +16,8 @@ namespace BrataVan.Helpers
             DateTime day = DateTime.Now.Date;
             // Start and end dates are the same day, so only today's published rate is asked for.
             DateTime prevDay = day;
-            // ToShortDateString follows the current culture, so the date format in the query
-            // changes with the machine's regional settings.
-            string URL = $"https://dof.gob.mx/indicadores_detalle.php?cod_tipo_indicador=158&dfecha={day.ToShortDateString()}&hfecha={prevDay.ToShortDateString()}#gsc.tab=0";
+            // The site takes dates as dd/MM/yyyy, whatever the machine's regional settings.
+            string URL = $"https://dof.gob.mx/indicadores_detalle.php?cod_tipo_indicador=158&dfecha={day.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)}&hfecha={prevDay.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)}#gsc.tab=0";
 
             using (var client = new HttpClient())
             {

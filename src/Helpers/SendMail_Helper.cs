@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Net;
 using System.Net.Mail;
 
@@ -7,8 +8,8 @@ namespace BrataVan.Helpers
     public class SendMail_Helper
     {
         /// <summary>
-        /// Sends one HTML message through a fixed SMTP account. Returns false on any failure,
-        /// including an invalid recipient address.
+        /// Sends one HTML message through a fixed SMTP account whose password is the SmtpPassword
+        /// setting. Returns false on any failure, including an invalid recipient address.
         /// </summary>
         public bool SendMail(string Subject, string Body, string mailDestinatary, string HeaderName)
         {
@@ -16,14 +17,14 @@ namespace BrataVan.Helpers
           
             try
             {
-                SmtpClient mailSender = new SmtpClient("mail.notifyhost.example")
+                using SmtpClient mailSender = new SmtpClient("mail.notifyhost.example")
                 {
                     Port = 587,
-                    Credentials = new NetworkCredential("notificaciones@notifyhost.example", "SMTP_PASSWORD"),
+                    Credentials = new NetworkCredential("notificaciones@notifyhost.example", ConfigurationManager.AppSettings["SmtpPassword"]),
                     EnableSsl = true
                 };
 
-                MailMessage msg = new MailMessage
+                using MailMessage msg = new MailMessage
                 {
                     From = new MailAddress("notificaciones@notifyhost.example", HeaderName),
                     Subject = Subject,

@@ -27,8 +27,10 @@ public class FtpHelperTests
         try
         {
             WaitForPort(port);
-            new FTP_Helper().SaveFile(local, $"ftp://127.0.0.1:{port}/docs\\factura.txt");
+            Assert.True(new FTP_Helper().SaveFile(local, $"ftp://127.0.0.1:{port}/docs\\factura.txt"));
             Assert.Equal("contenido", File.ReadAllText(Path.Combine(root, "docs", "factura.txt")));
+            // A folder the server does not have is a failed upload.
+            Assert.False(new FTP_Helper().SaveFile(local, $"ftp://127.0.0.1:{port}/sin-carpeta/factura.txt"));
         }
         finally
         {

@@ -1,5 +1,7 @@
 using BrataVan.Helpers;
 using Logic.Managers.Auth;
+using System.Security.Cryptography;
+using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using MessageBox = HandyControl.Controls.MessageBox;
@@ -27,8 +29,8 @@ public class LoginViewModel
             return;
         }
 
-        /*GUARDA 'RECORDARME' EN 'AJUSTES'*/
-        Properties.Settings.Default.Password = RememberMe ? Password : string.Empty;
+        /*GUARDA 'RECORDARME' EN 'AJUSTES'; LA CONTRASEÑA VA CIFRADA PARA EL USUARIO DE WINDOWS*/
+        Properties.Settings.Default.Password = RememberMe ? Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(Password), null, DataProtectionScope.CurrentUser)) : string.Empty;
         Properties.Settings.Default.RememberMe = RememberMe;
         Properties.Settings.Default.Save();
 

@@ -113,7 +113,7 @@ namespace BrataVan.ViewModel.Shared
         #endregion
 
         #region "Globales"
-        List<UTIL_Week> _allWeeks;
+        List<UTIL_Week> _allWeeks = new List<UTIL_Week>();
         List<int> _allYears;
         #endregion
 
@@ -212,91 +212,100 @@ namespace BrataVan.ViewModel.Shared
             }
         }
         /// <summary>
-        /// This is async void, so SeedData carries on once the first exchange-rate await yields.
+        /// This is async void, so SeedData carries on once the first exchange-rate await yields,
+        /// and its own catch shows any error as SeedData's does.
         /// Companies and Companies2 are assigned only after every company has been processed.
         /// </summary>
         public async void CreateCharts(List<Company> companies)
         {
-            #region "Datos de grafico"
-            // Both manager queries run before the first await, so companyManager.Success in
-            // SeedData reflects them.
-            List<CompanyChart> companyPaymentsChartData = companyManager.GetPayments();
-            List<CompanyChart> companyDebtChartData = companyManager.GetActualDebt();
-            #endregion
-            foreach (var empresa in companies)
+            try
             {
-                var montoIngresosMXN = companyPaymentsChartData.Where(c => c.Id_Empresa == empresa.Id_Empresa).Select(c => c.TotalMXN);
-                var montoIngresosUSD = companyPaymentsChartData.Where(c => c.Id_Empresa == empresa.Id_Empresa).Select(c => c.TotalUSD);
-                // This gives one label per distinct week number, in order of first appearance. The
-                // payment series above keep one point per row.
-                var semanas = companyPaymentsChartData.Where(c => c.Id_Empresa == empresa.Id_Empresa).GroupBy(c => c.WeekNumber).Select(g => g.First()).Select(c => $"Semana {c.WeekNumber}").ToList();
-
-                var montoDeudaActualMXN = companyDebtChartData.Where(c => c.Id_Empresa == empresa.Id_Empresa).FirstOrDefault()?.TotalMXN;
-                var montoDeudaActualUSD = companyDebtChartData.Where(c => c.Id_Empresa == empresa.Id_Empresa).FirstOrDefault()?.TotalUSD;
-
-                #region "Obtener deuda de ingresos y gastos"
-                // The rate is fetched again for every company, with one await per loop pass.
-                var dolar = await thirdPartyApiManager.GetExchangeRateAsync();
-
-                List<ClientDebt> Act_and_Deb = new List<ClientDebt>();
-                List<ClientDebt> Payment_Debt = new List<ClientDebt>();
-                // Ids without a case, such as 4, keep empty lists.
-                switch (empresa.Id_Empresa)
-                {
-                    case 1:
-                        Act_and_Deb = customerManager.GetCustomerIncomeDebt(11, false, dolar).OrderBy(c => c.SERVICETYPE).ToList();
-                        Payment_Debt = customerManager.GetCustomerIncomeDebt(12, false, dolar).OrderBy(c => c.SERVICETYPE).ToList();
-                        break;
-                    case 2:
-                        Act_and_Deb = customerManager.GetCustomerIncomeDebt(13, false, dolar).OrderBy(c => c.SERVICETYPE).ToList();
-                        Payment_Debt = customerManager.GetCustomerIncomeDebt(14, false, dolar).OrderBy(c => c.SERVICETYPE).ToList();
-                        break;
-                    case 3:
-                        Act_and_Deb = customerManager.GetCustomerIncomeDebt(15, false, dolar).OrderBy(c => c.SERVICETYPE).ToList();
-                        Payment_Debt = customerManager.GetCustomerIncomeDebt(16, false, dolar).OrderBy(c => c.SERVICETYPE).ToList();
-                        break;
-                    case 7:
-                        Act_and_Deb = customerManager.GetCustomerIncomeDebt(17, false, dolar).OrderBy(c => c.SERVICETYPE).ToList();
-                        Payment_Debt = customerManager.GetCustomerIncomeDebt(18, false, dolar).OrderBy(c => c.SERVICETYPE).ToList();
-                        break;
-                }
+                #region "Datos de grafico"
+                // Both manager queries run before the first await, so companyManager.Success in
+                // SeedData reflects them.
+                List<CompanyChart> companyPaymentsChartData = companyManager.GetPayments();
+                List<CompanyChart> companyDebtChartData = companyManager.GetActualDebt();
                 #endregion
+                foreach (var empresa in companies)
+                {
+                    var montoIngresosMXN = companyPaymentsChartData.Where(c => c.Id_Empresa == empresa.Id_Empresa).Select(c => c.TotalMXN);
+                    var montoIngresosUSD = companyPaymentsChartData.Where(c => c.Id_Empresa == empresa.Id_Empresa).Select(c => c.TotalUSD);
+                    // This gives one label per distinct week number, in order of first appearance. The
+                    // payment series above keep one point per row.
+                    var semanas = companyPaymentsChartData.Where(c => c.Id_Empresa == empresa.Id_Empresa).GroupBy(c => c.WeekNumber).Select(g => g.First()).Select(c => $"Semana {c.WeekNumber}").ToList();
 
-                // Crea la colección de series del gráfico
-                var chartSeries = new SeriesCollection
+                    var montoDeudaActualMXN = companyDebtChartData.Where(c => c.Id_Empresa == empresa.Id_Empresa).FirstOrDefault()?.TotalMXN;
+                    var montoDeudaActualUSD = companyDebtChartData.Where(c => c.Id_Empresa == empresa.Id_Empresa).FirstOrDefault()?.TotalUSD;
+
+                    #region "Obtener deuda de ingresos y gastos"
+                    // The rate is fetched again for every company, with one await per loop pass.
+                    var dolar = await thirdPartyApiManager.GetExchangeRateAsync();
+
+                    List<ClientDebt> Act_and_Deb = new List<ClientDebt>();
+                    List<ClientDebt> Payment_Debt = new List<ClientDebt>();
+                    // Ids without a case, such as 4, keep empty lists.
+                    switch (empresa.Id_Empresa)
                     {
-                        new LineSeries
-                        {
-                            Values = new ChartValues<double>(montoIngresosMXN),
-                            Title="Pagos MXN",
-                        },
-                        new ColumnSeries
-                        {
-                            Values = new ChartValues<double> { 0, 0, 0, 0, 0, montoDeudaActualMXN??0 },
-                            Title="Deuda actual MXN"
-                        },
-                        new LineSeries
-                        {
-                            Values = new ChartValues<double>(montoIngresosUSD),
-                            Title="Pagos USD"
-                        },
-                        new ColumnSeries
-                        {
-                            Values = new ChartValues<double> { 0, 0, 0, 0, 0, montoDeudaActualUSD??0 },
-                            Title="Deuda actual USD"
-                        },
-                    };
+                        case 1:
+                            Act_and_Deb = customerManager.GetCustomerIncomeDebt(11, false, dolar).OrderBy(c => c.SERVICETYPE).ToList();
+                            Payment_Debt = customerManager.GetCustomerIncomeDebt(12, false, dolar).OrderBy(c => c.SERVICETYPE).ToList();
+                            break;
+                        case 2:
+                            Act_and_Deb = customerManager.GetCustomerIncomeDebt(13, false, dolar).OrderBy(c => c.SERVICETYPE).ToList();
+                            Payment_Debt = customerManager.GetCustomerIncomeDebt(14, false, dolar).OrderBy(c => c.SERVICETYPE).ToList();
+                            break;
+                        case 3:
+                            Act_and_Deb = customerManager.GetCustomerIncomeDebt(15, false, dolar).OrderBy(c => c.SERVICETYPE).ToList();
+                            Payment_Debt = customerManager.GetCustomerIncomeDebt(16, false, dolar).OrderBy(c => c.SERVICETYPE).ToList();
+                            break;
+                        case 7:
+                            Act_and_Deb = customerManager.GetCustomerIncomeDebt(17, false, dolar).OrderBy(c => c.SERVICETYPE).ToList();
+                            Payment_Debt = customerManager.GetCustomerIncomeDebt(18, false, dolar).OrderBy(c => c.SERVICETYPE).ToList();
+                            break;
+                    }
+                    #endregion
 
-                // Asigna los datos calculados
-                empresa.ChartSeries = chartSeries;
+                    // Crea la colección de series del gráfico
+                    var chartSeries = new SeriesCollection
+                        {
+                            new LineSeries
+                            {
+                                Values = new ChartValues<double>(montoIngresosMXN),
+                                Title="Pagos MXN",
+                            },
+                            new ColumnSeries
+                            {
+                                Values = new ChartValues<double> { 0, 0, 0, 0, 0, montoDeudaActualMXN??0 },
+                                Title="Deuda actual MXN"
+                            },
+                            new LineSeries
+                            {
+                                Values = new ChartValues<double>(montoIngresosUSD),
+                                Title="Pagos USD"
+                            },
+                            new ColumnSeries
+                            {
+                                Values = new ChartValues<double> { 0, 0, 0, 0, 0, montoDeudaActualUSD??0 },
+                                Title="Deuda actual USD"
+                            },
+                        };
 
-                empresa.AxisLabels = semanas;
-                // C2 formats with the current culture's currency symbol and two decimals.
-                empresa.YFormatter = value => value.ToString("C2");
+                    // Asigna los datos calculados
+                    empresa.ChartSeries = chartSeries;
+
+                    empresa.AxisLabels = semanas;
+                    // C2 formats with the current culture's currency symbol and two decimals.
+                    empresa.YFormatter = value => value.ToString("C2");
+                }
+                // Ids up to 3 go to the first list and higher ids to the second.
+                Companies = new ObservableCollection<Company>(companies.Where(c => c.Id_Empresa <= 3));
+                Companies2 = new ObservableCollection<Company>(companies.Where(c => c.Id_Empresa > 3));
             }
-            // Ids up to 3 go to the first list and higher ids to the second.
-            Companies = new ObservableCollection<Company>(companies.Where(c => c.Id_Empresa <= 3));
-            Companies2 = new ObservableCollection<Company>(companies.Where(c => c.Id_Empresa > 3));
+            catch (Exception ex)
+            {
+                Companies = new ObservableCollection<Company>();
+                MessageBox.Show(ex.Message);
+            }
         }
         public void SelectYear_Callback()
         {
