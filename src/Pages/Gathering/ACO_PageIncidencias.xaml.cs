@@ -65,8 +65,8 @@ namespace BrataVan.Pages.Gathering
 
         private void AddAjusteDeterminacion_Click(object sender, RoutedEventArgs e)
         {
-            // A lot and an incidence type are required; comment and amount may be left empty.
-            if (string.IsNullOrWhiteSpace(this.txt_lote.Text) || this.Cat_Incidencias.SelectedIndex < 0)
+            // A numeric lot and an incidence type are required; comment and amount may be left empty.
+            if (string.IsNullOrWhiteSpace(this.txt_lote.Text) || !int.TryParse(this.txt_lote.Text, out int lote) || this.Cat_Incidencias.SelectedIndex < 0)
             {
                 MessageBox.Show("NO SE HA INGRESADO EL LOTE Y/O TIPO DE INCIDENCIA", "ERROR", MessageBoxButton.OK, MessageBoxImage.Error);
             }
@@ -75,20 +75,20 @@ namespace BrataVan.Pages.Gathering
                 // ENCONTRÉ UN PROBLEMA, AL REALIZAR UN AJUSTE CON UN LOTE QUE NO EXISTE EN EL LOTE ACTUAL O BIEN 
                 // ESTÁ EN OTRA DETERMINACIÓN SIMPLEMENTE SE AGREGABA Y DABA ERRORES MAS ADELANTE... YA QUE APARECÍA COMO AJUSTE GENERAL
                 // LO REVISÉ Y CORREGÍ PARA NO PERMITIR QUE SE AGREGUE UN AJUSTE A UN LOTE FUERA DEL RANGO AL QUE PERTENECE!
-                bool IsFromCurrentDetermination = ACO_DeterminacionWebManager.LoteBelongsToDetermination(IdDetermination, int.Parse(this.txt_lote.Text));
+                bool IsFromCurrentDetermination = ACO_DeterminacionWebManager.LoteBelongsToDetermination(IdDetermination, lote);
                 // An adjustment is rejected unless its lot belongs to this determination, so it is
                 // never stored as a general adjustment.
                 if (IsFromCurrentDetermination)
                 {
                     AjusteLote aj = new AjusteLote();
                     aj.Id_Determinacion = IdDetermination;
-                    aj.Lote = int.Parse(this.txt_lote.Text);
+                    aj.Lote = lote;
                     aj.Descripcion = this.Cat_Incidencias.SelectedItem?.ToString();
                     // An empty comment is stored as an empty string rather than null.
                     aj.Comentario = string.IsNullOrEmpty(this.txt_comentario.Text) ? "" : this.txt_comentario.Text;
                     try
                     {
-                        aj.Importe = (double)float.Parse(this.txt_importe.Text);
+                        aj.Importe = double.Parse(this.txt_importe.Text);
                     }
                     catch (Exception)
                     {
