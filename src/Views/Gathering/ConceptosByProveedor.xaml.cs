@@ -108,7 +108,7 @@ namespace BrataVan.Views.Gathering
                 dataGrid.Columns.Add(new DataGridTextColumn
                 {
                     Header = "Kilos Totales",
-                    Binding = new Binding("KilosTotales") { StringFormat = "C" }
+                    Binding = new Binding("KilosTotales") { StringFormat = "N2" }
                 });
                 // Añadir el DataGrid al StackPanel
                 panel.Children.Add(dataGrid);
@@ -217,7 +217,7 @@ namespace BrataVan.Views.Gathering
                         worksheet.Cells[rowStart, 3].Value = proveedor.NameProveedor;
                         worksheet.Cells[rowStart, 3].Style.Font.Bold = true;
                         worksheet.Cells[$"C{rowStart}:G{rowStart}"].Merge = true;
-                        worksheet.Cells["C2"].Style.WrapText = true;
+                        worksheet.Cells[rowStart, 3].Style.WrapText = true;
                     }
 
                     // Lot rows start directly below the header and fill columns B to G.
@@ -239,7 +239,7 @@ namespace BrataVan.Views.Gathering
                 // same number format.
                 worksheet.Column(5).Style.Numberformat.Format = "$#,##0.00";
                 worksheet.Column(6).Style.Numberformat.Format = "$#,##0.00";
-                worksheet.Column(7).Style.Numberformat.Format = "$#,##0.00";
+                worksheet.Column(7).Style.Numberformat.Format = "#,##0.00";
                 // Dimension is null when the sheet is empty, which happens when no supplier came
                 // back.
                 if (worksheet.Dimension != null)
