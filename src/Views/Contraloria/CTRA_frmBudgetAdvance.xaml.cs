@@ -25,10 +25,9 @@ namespace BrataVan.Views.Contraloria
         /// <summary>
         /// One slot per drill-down level, indexed as level - 1. GetExpandableData writes the id of
         /// the expanded row here, and btnOpenNotes_Click reads the ancestor ids back when
-        /// opening notes from levels 2 and 3. The list is static, so every instance of this window
-        /// shares it.
+        /// opening notes from levels 2 and 3. Each window keeps its own list.
         /// </summary>
-        public static List<int> IdsAccounts = [0, 0, 0];
+        public List<int> IdsAccounts = [0, 0, 0];
 
         AUT_UserManager userManager = new AUT_UserManager();
         BrataVan.ViewModel.Contraloria.BudgetAdvanceViewModel budgetViewModel;
