@@ -817,7 +817,9 @@ namespace BrataVan.Views.Contraloria
             }
             catch (Exception ex)
             {
-
+                progressBar.IsIndeterminate = false;
+                progressBar.Visibility = Visibility.Collapsed;
+                HandyControl.Controls.Growl.Error(ex.Message);
             }
         }
 
