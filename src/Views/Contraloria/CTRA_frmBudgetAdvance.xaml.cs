@@ -1058,9 +1058,13 @@ namespace BrataVan.Views.Contraloria
             if((bool)rdAllYear.IsChecked)
             {
                 viewModel.YearEnd = viewModel.YearInit;
-                // If no month is selected, the user is warned, and PageLoad still runs afterwards.
+                // If no month is selected, the user is warned and nothing is loaded.
                 if (!budgetViewModel.GetSelectedMoths())
+                {
                     MessageBox.Show("Debes seleccionar al menos un mes");
+                    progressBar.Visibility = Visibility.Collapsed;
+                    return;
+                }
             }
             viewModel?.PageLoad(progressBar);
         }
