@@ -23,7 +23,10 @@ namespace BrataVan.Views.Contraloria
             try
             {
                 CTRA_BudgetManager budgetManager = new CTRA_BudgetManager();
-                DataTable dtExcel = budgetManager.InsertMultiple($@"C:\Users\usuario\Downloads\budget jal.xlsx",0);
+                // The user picks the department's workbook; cancelling leaves the grid empty.
+                var openFileDialog = new Microsoft.Win32.OpenFileDialog { Filter = "Archivos de Excel (*.xlsx)|*.xlsx" };
+                if (openFileDialog.ShowDialog() != true) return;
+                DataTable dtExcel = budgetManager.InsertMultiple(openFileDialog.FileName,0);
 
                 // Failure is signalled through Success and Message, not by throwing, so it must be
                 // checked before the returned table is used.
