@@ -25,10 +25,9 @@ namespace BrataVan.Views.Contraloria
         /// <summary>
         /// One slot per drill-down level, indexed as level - 1. GetExpandableData writes the id of
         /// the expanded row here, and btnOpenNotes_Click reads the ancestor ids back when
-        /// opening notes from levels 2 and 3. The list is static, so every instance of this window
-        /// shares it.
+        /// opening notes from levels 2 and 3. Each window keeps its own list.
         /// </summary>
-        public static List<int> IdsAccounts = [0, 0, 0];
+        public List<int> IdsAccounts = [0, 0, 0];
 
         AUT_UserManager userManager = new AUT_UserManager();
         BrataVan.ViewModel.Contraloria.BudgetAdvanceViewModel budgetViewModel;
@@ -818,7 +817,9 @@ namespace BrataVan.Views.Contraloria
             }
             catch (Exception ex)
             {
-
+                progressBar.IsIndeterminate = false;
+                progressBar.Visibility = Visibility.Collapsed;
+                HandyControl.Controls.Growl.Error(ex.Message);
             }
         }
 
@@ -1057,9 +1058,13 @@ namespace BrataVan.Views.Contraloria
             if((bool)rdAllYear.IsChecked)
             {
                 viewModel.YearEnd = viewModel.YearInit;
-                // If no month is selected, the user is warned, and PageLoad still runs afterwards.
+                // If no month is selected, the user is warned and nothing is loaded.
                 if (!budgetViewModel.GetSelectedMoths())
+                {
                     MessageBox.Show("Debes seleccionar al menos un mes");
+                    progressBar.Visibility = Visibility.Collapsed;
+                    return;
+                }
             }
             viewModel?.PageLoad(progressBar);
         }
