@@ -67,12 +67,12 @@ public class PDFReporterHelper
 
     public void CreateRequi_PDF(string filePath)
     {
-        // Any failure, including a missing logo or signature image, is swallowed. The document is
-        // then never closed, so the file can be left partial and is not opened.
+        // Any failure, including a missing logo or signature image, goes on to the caller. The
+        // writer is disposed, so a partial file is not left locked, and it is not opened.
         try
         {
             // Crear el writer y el documento PDF
-            PdfWriter writer = new PdfWriter(filePath);
+            using PdfWriter writer = new PdfWriter(filePath);
             PdfDocument pdfDoc = new PdfDocument(writer);
             Document document = new Document(pdfDoc);
 
@@ -199,8 +199,8 @@ public class PDFReporterHelper
             signatureTable.UseAllAvailableWidth();
 
             // Se pasan el path y el nombre al método AddSignatureCell
-            AddSignatureCell(signatureTable, "SOLICITANTE", SolicitanteNombre, ConfigurationManager.AppSettings["FilePath"] + SolicitanteSignaturePath);
-            AddSignatureCell(signatureTable, "AUTORIZÓ", GerenteNombre, ConfigurationManager.AppSettings["FilePath"] + GerenteSignaturePath);
+            AddSignatureCell(signatureTable, "SOLICITANTE", SolicitanteNombre, string.IsNullOrWhiteSpace(SolicitanteSignaturePath) ? "" : ConfigurationManager.AppSettings["FilePath"] + SolicitanteSignaturePath);
+            AddSignatureCell(signatureTable, "AUTORIZÓ", GerenteNombre, string.IsNullOrWhiteSpace(GerenteSignaturePath) ? "" : ConfigurationManager.AppSettings["FilePath"] + GerenteSignaturePath);
 
             // Si hay una firma para COMPRAS, la añadimos también con el nombre guardado
             if (!string.IsNullOrWhiteSpace(ComprasSignaturePath))
@@ -217,6 +217,7 @@ public class PDFReporterHelper
         }
         catch (Exception)
         {
+            throw;
         }
     }  
     /// <summary>
@@ -246,8 +247,8 @@ public class PDFReporterHelper
             .SetBorder(Border.NO_BORDER)
             .SetTextAlignment(TextAlignment.CENTER);
 
-        // The path always has the FilePath prefix here, so it is never empty and the image is
-        // always loaded.
+        // The path has the FilePath prefix only when there is a signature; an empty path (not yet
+        // signed) leaves the cell without an image.
         if (!string.IsNullOrEmpty(imagePath))
         {
             // Cargar y agregar la imagen de la firma

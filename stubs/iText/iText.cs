@@ -7,10 +7,11 @@ using ItsPdf = iTextSharp.text.pdf;
 
 namespace iText.Kernel.Pdf
 {
-    public class PdfWriter
+    public class PdfWriter : IDisposable
     {
         internal readonly Stream Stream;
         public PdfWriter(string filename) => Stream = new FileStream(filename, FileMode.Create);
+        public void Dispose() => Stream.Dispose();
     }
 
     public class PdfDocument

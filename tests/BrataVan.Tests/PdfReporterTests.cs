@@ -19,9 +19,10 @@ public class PdfReporterTests
     }
 
     [Theory]
-    [InlineData("/firmas/compras.png")]
-    [InlineData("")]
-    public void CreateRequi_PDF_WritesHeaderItemsAndSigners(string comprasFirma)
+    [InlineData("/firmas/gerente.png", "/firmas/compras.png")]
+    [InlineData("/firmas/gerente.png", "")]
+    [InlineData("", "")]
+    public void CreateRequi_PDF_WritesHeaderItemsAndSigners(string gerenteFirma, string comprasFirma)
     {
         WriteImage("/REQUISICIONES/assets/logo requisiciones.png");
         WriteImage("/firmas/solicitante.png");
@@ -35,7 +36,7 @@ public class PdfReporterTests
         var pdf = Path.Combine(Directory.CreateTempSubdirectory().FullName, "requi.pdf");
 
         new PDFReporterHelper("R-77", "Berries", "10/05/2024", "Planta Norte", "Urgente",
-            "/firmas/solicitante.png", "/firmas/gerente.png", comprasFirma, partidas,
+            "/firmas/solicitante.png", gerenteFirma, comprasFirma, partidas,
             "Ana Ruiz", "Luis Paz", "Eva Sol").CreateRequi_PDF(pdf);
 
         var text = PdfText(pdf);
@@ -45,6 +46,17 @@ public class PdfReporterTests
                      "SOLICITANTE", "Ana Ruiz", "AUTORIZÓ", "Luis Paz" })
             Assert.Contains(expected, text);
         Assert.Equal(comprasFirma != "", text.Contains("COMPRAS") && text.Contains("Eva Sol"));
+    }
+
+    [Fact]
+    public void CreateRequi_PDF_MissingSignatureImage_Throws()
+    {
+        WriteImage("/REQUISICIONES/assets/logo requisiciones.png");
+        var pdf = Path.Combine(Directory.CreateTempSubdirectory().FullName, "requi.pdf");
+        var helper = new PDFReporterHelper("R-78", "Berries", "10/05/2024", "Planta Norte", "", "/firmas/no-existe.png", "",
+            "", new List<Dictionary<string, string>>(), "Ana Ruiz", "", "");
+
+        Assert.ThrowsAny<Exception>(() => helper.CreateRequi_PDF(pdf));
     }
 
     private static string PdfText(string pdf)
