@@ -100,11 +100,14 @@ namespace BrataVan.Views.Shopping
         }
 
         /// <summary>
-        /// Each finished cell edit saves its apportionment row straight away. Edits in columns
-        /// other than "Monto" also save the row with its current values.
+        /// Each committed cell edit saves its apportionment row straight away, with the edited value;
+        /// a cancelled edit (Escape) saves nothing.
         /// </summary>
         private void dgApportionment_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
+            if (e.EditAction != DataGridEditAction.Commit)
+                return;
+
             if (e.Row.Item is not CtrlXmlApportionment data)
                 return;
 
@@ -120,10 +123,16 @@ namespace BrataVan.Views.Shopping
             if (header.Equals("Monto"))
             {
                 // Removes "$" and "," before parsing, so "$1,234.50" becomes 1234.5. If parsing
-                // fails, result is 0 and 0 is stored.
-                double.TryParse(editedValue.Replace("$", "").Replace(",", ""), out var result);
+                // fails, the user is warned and nothing is stored.
+                if (!double.TryParse(editedValue.Replace("$", "").Replace(",", ""), out var result))
+                {
+                    MessageBox.Show("El monto capturado no es un número válido.");
+                    return;
+                }
                 data.Amount = result;
             }
+            else
+                tb.GetBindingExpression(TextBox.TextProperty).UpdateSource();
 
             // The invoice's currency, invoice id and current user overwrite whatever the row held,
             // on every save.
@@ -361,8 +370,9 @@ namespace BrataVan.Views.Shopping
                             var orderCreator = new PDFReporterHelper(idRequi, segmento, autgDate, UnidadNegocio, ObservacionSolicita, firmaSolicitante, firmaGerente, firmaCompras, productData, autSolicitante, autGerente, autCompras);
                             orderCreator.CreateRequi_PDF(fullPath);
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            MessageBox.Show("Ocurrio un error al imprimir la requisición." + ex.Message);
                         }
                     }
                 }
