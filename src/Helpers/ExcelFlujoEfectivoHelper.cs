@@ -522,9 +522,8 @@ namespace BrataVan.Helpers
                 if (periodPago == null) return NoPairedPeriod(walletPago);
 
                 List<Debt> debtsPago = debtManager.GetAllBy_v2(walletPago.Wallet_ID);
-                // The paired wallet's scheduled payments are queried with the original wallet's
-                // ID, not the paired wallet's.
-                List<CtrlScheduledPayment> ctrlScheduledPaymentsPago = scheduledPaymentManager.GetAllBy_v2(periodPago.PeriodPayment_ID, wallet.Wallet_ID);
+                // The paired wallet's scheduled payments, with the bank data its providers have in it.
+                List<CtrlScheduledPayment> ctrlScheduledPaymentsPago = scheduledPaymentManager.GetAllBy_v2(periodPago.PeriodPayment_ID, walletPago.Wallet_ID);
 
                 GetWorkBookSaldos(excelPackage, debtsPago, ctrlScheduledPaymentsPago, walletPago, periodPago);
             }
@@ -541,7 +540,7 @@ namespace BrataVan.Helpers
                 if (periodSaldos == null) return NoPairedPeriod(walletSaldos);
 
                 List<Debt> debtSaldos = debtManager.GetAllBy_v2(walletSaldos.Wallet_ID);
-                List<CtrlScheduledPayment> ctrlScheduledPaymentsSaldos = scheduledPaymentManager.GetAllBy_v2(periodSaldos.PeriodPayment_ID, wallet.Wallet_ID);
+                List<CtrlScheduledPayment> ctrlScheduledPaymentsSaldos = scheduledPaymentManager.GetAllBy_v2(periodSaldos.PeriodPayment_ID, walletSaldos.Wallet_ID);
 
                 GetWorkBookSaldos(excelPackage, debtSaldos, ctrlScheduledPaymentsSaldos, walletSaldos, periodSaldos);
             }
@@ -593,8 +592,8 @@ namespace BrataVan.Helpers
                 if (periodP == null) return NoPairedPeriod(walletP);
 
                 // Same pairing as ExportSaldosExcel, and here too the scheduled payments are read
-                // with the original wallet's ID.
-                List<CtrlScheduledPayment> scheduledPaymentsP = scheduledPaymentManager.GetAllBy_v2(periodP.PeriodPayment_ID, wallet.Wallet_ID);
+                // with the paired wallet's ID.
+                List<CtrlScheduledPayment> scheduledPaymentsP = scheduledPaymentManager.GetAllBy_v2(periodP.PeriodPayment_ID, walletP.Wallet_ID);
 
                 GetWorkBookPagos(excelPackage, scheduledPaymentsP, periodP, walletP);
             }
@@ -609,7 +608,7 @@ namespace BrataVan.Helpers
                 var periodP = periodManager.Get(walletP.Wallet_ID, period.PeriodPayment_ID);
                 if (periodP == null) return NoPairedPeriod(walletP);
 
-                List<CtrlScheduledPayment> scheduledPaymentsP = scheduledPaymentManager.GetAllBy_v2(periodP.PeriodPayment_ID, wallet.Wallet_ID);
+                List<CtrlScheduledPayment> scheduledPaymentsP = scheduledPaymentManager.GetAllBy_v2(periodP.PeriodPayment_ID, walletP.Wallet_ID);
 
                 GetWorkBookPagos(excelPackage, scheduledPaymentsP, periodP, walletP);
             }
@@ -849,7 +848,7 @@ namespace BrataVan.Helpers
             worksheet.Column(8).AutoFit();
 
             // Page setup for printing
-            worksheet.PrinterSettings.PrintArea = worksheet.Cells[$"A1:C{debts.Count()}"];
+            worksheet.PrinterSettings.PrintArea = worksheet.Cells[$"A1:F{row2}"];
             worksheet.PrinterSettings.Orientation = eOrientation.Portrait;
             worksheet.PrinterSettings.FitToPage = true;
             worksheet.PrinterSettings.FitToWidth = 1; // 1 page wide
@@ -975,7 +974,7 @@ namespace BrataVan.Helpers
             worksheet.Cells[row2, 5].Formula = $"SUM(E3:E{(row2 - 1)})";
 
             // Page setup for printing
-            worksheet.PrinterSettings.PrintArea = worksheet.Cells[$"A1:C{payments.Count()}"];
+            worksheet.PrinterSettings.PrintArea = worksheet.Cells[1, 1, row2, cell.End.Column];
             worksheet.PrinterSettings.Orientation = eOrientation.Portrait;
             worksheet.PrinterSettings.FitToPage = true;
             worksheet.PrinterSettings.FitToWidth = 1; // 1 page wide
@@ -1155,7 +1154,7 @@ namespace BrataVan.Helpers
             worksheet.Cells[$"H{row2}:H{row2}"].Style.Border.Top.Style = ExcelBorderStyle.Thin;
 
             // Page setup for printing
-            worksheet.PrinterSettings.PrintArea = worksheet.Cells[$"A1:C{payments.Count()}"];
+            worksheet.PrinterSettings.PrintArea = worksheet.Cells[$"A1:H{row2}"];
             worksheet.PrinterSettings.Orientation = eOrientation.Portrait;
             worksheet.PrinterSettings.FitToPage = true;
             worksheet.PrinterSettings.FitToWidth = 1; // 1 page wide

@@ -32,6 +32,10 @@ public class WorkbookTests
         Enumerable.Range(1, sheet.Dimension.End.Row).Where(r => sheet.Cells[r, column].Text == key)
             .Select(r => Enumerable.Range(1, 10).Select(c => sheet.Cells[r, c].Value).ToArray()).ToList();
 
+    // The last row whose cell in the column holds the text, and the sheet's print area as A1:H9.
+    static int Last(ExcelWorksheet sheet, int column, string key) => Enumerable.Range(1, sheet.Dimension.End.Row).Last(r => sheet.Cells[r, column].Text == key);
+    static string PrintArea(ExcelWorksheet sheet) => $"{sheet.PrinterSettings.PrintArea.Start.Address}:{sheet.PrinterSettings.PrintArea.End.Address}";
+
     static int Wallet(string name) => DbHelper.Insert("INSERT INTO FIN_Wallet (Name, Id_Empresa, MainPhoto) VALUES (@name, 1, 'logotipo.png')", new { name });
 
     static PeriodPayment Period(int walletId, DateTime date)
@@ -104,9 +108,27 @@ public class WorkbookTests
         Assert.Equal(new object[] { "Prov " + folio, 400d, 400d, "BANORTE", "CLABE" + folio }, Assert.Single(Rows(sheets[0], 3, folio))[3..8]);
         Assert.Empty(Rows(sheets[0], 3, usd));
         Assert.Equal(new object[] { 90d, 90d, "CITI", "CLABE" + usd }, Assert.Single(Rows(sheets[1], 3, usd))[4..8]);
-        Assert.Single(Rows(sheets[2], 3, paired));
+        Assert.Equal(new object[] { "BANORTE", "CLABE" + paired }, Assert.Single(Rows(sheets[2], 3, paired))[6..8]);
         Assert.Equal("La cartera Proveedores Pago no tiene un periodo de pago con las mismas fechas.",
             ExcelFlujoEfectivoHelper.ExportPagosExcel(new(), Period(1, new DateTime(2026, 4, 20)), new FIN_WalletManager().Get(1)));
+    }
+
+    // Balance sheets print from the title to the totals and payment sheets to the signature lines, across all their columns.
+    [Fact]
+    public void ExportSaldosAndPagosExcel_PrintAreasCoverEveryColumnAndRow()
+    {
+        var period = Period(1, new DateTime(2026, 5, 4));
+        DebtPaid(1, period, 1000, 0, 300);
+        DebtPaid(2, Period(2, period.DateInit), 700, 0, 200);
+        var wallet = new FIN_WalletManager().Get(1);
+        var payments = new FIN_CtrlScheduledPaymentManager().GetAllBy_v2(period.PeriodPayment_ID, 1);
+
+        using var saldos = Saved(@"C:\SaldosProveedores\saldos_", () => ExcelFlujoEfectivoHelper.ExportSaldosExcel(new FIN_DebtManager().GetAllBy_v2(1), payments, wallet, period));
+        using var pagos = Saved(@"C:\PagosProveedores\pagos_", () => ExcelFlujoEfectivoHelper.ExportPagosExcel(payments, period, wallet));
+
+        var sheets = saldos.Workbook.Worksheets.ToList();
+        Assert.Equal(new[] { "F", "H", "F", "F" }.Select((column, i) => $"A1:{column}{Last(sheets[i], 3, "TOTAL")}"), sheets.Select(PrintArea));
+        Assert.All(pagos.Workbook.Worksheets, sheet => Assert.Equal($"A1:H{Last(sheet, 8, "Revisó")}", PrintArea(sheet)));
     }
 
     static int Determination(int walletId)
