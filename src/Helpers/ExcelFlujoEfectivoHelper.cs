@@ -450,15 +450,14 @@ namespace BrataVan.Helpers
 
         /// <summary>
         /// Fills the range with a solid colour, sets merge and bold from the flags, and centres it
-        /// horizontally when asked. Note the order the flags are applied in: IsBold sets Merge and
-        /// IsMerge sets Bold.
+        /// horizontally when asked.
         /// </summary>
         private static void SetStyleCell(string rangeCell, string colorHex, ref ExcelWorksheet worksheet, bool IsBold = false, bool IsMerge = false, bool IsCentered = false)
         {
             worksheet.Cells[rangeCell].Style.Fill.PatternType = ExcelFillStyle.Solid;
             worksheet.Cells[rangeCell].Style.Fill.BackgroundColor.SetColor(System.Drawing.ColorTranslator.FromHtml(colorHex));
-            worksheet.Cells[rangeCell].Merge = IsBold;
-            worksheet.Cells[rangeCell].Style.Font.Bold = IsMerge;
+            worksheet.Cells[rangeCell].Merge = IsMerge;
+            worksheet.Cells[rangeCell].Style.Font.Bold = IsBold;
 
             if (IsCentered)
             {
@@ -764,7 +763,7 @@ namespace BrataVan.Helpers
 
             var row = worksheet.Cells[2, 1, 2, columnCount];
             row.Style.Font.Bold = true;
-            cell.Style.Font.Size = 12;
+            row.Style.Font.Size = 12;
             row.Style.Border.BorderAround(ExcelBorderStyle.Thin);
             row.Style.HorizontalAlignment = ExcelHorizontalAlignment.Center;
             row.Style.VerticalAlignment = ExcelVerticalAlignment.Center;
@@ -887,7 +886,7 @@ namespace BrataVan.Helpers
             var row = worksheet.Cells[2, 1, 2, 6];
             if (wallet.Name.Equals("Cartera proveedores") || wallet.Name.Equals("Cartera proyectos")) row = worksheet.Cells[2, 1, 2, 8];
             row.Style.Font.Bold = true;
-            cell.Style.Font.Size = 12;
+            row.Style.Font.Size = 12;
             row.Style.Border.BorderAround(ExcelBorderStyle.Thin);
             row.Style.HorizontalAlignment = ExcelHorizontalAlignment.Center;
             row.Style.VerticalAlignment = ExcelVerticalAlignment.Center;
@@ -1274,7 +1273,7 @@ namespace BrataVan.Helpers
             worksheet.Cells[rowInit, cellInit + 2].Value = "1,204,773.88";
             worksheet.Cells[rowInit, cellInit + 2].Style.HorizontalAlignment = ExcelHorizontalAlignment.Right;
             worksheet.Cells[rowInit, cellInit + 3].Value = "";
-            worksheet.Cells[rowInit, cellInit + 3].Value = "1,204,773.88";
+            worksheet.Cells[rowInit, cellInit + 4].Value = "1,204,773.88";
             worksheet.Cells[rowInit, cellInit + 4].Style.HorizontalAlignment = ExcelHorizontalAlignment.Right;
             rowInit++;
             worksheet.Cells[rowInit, cellInit + 1].Value = "Proveedores";
