@@ -450,15 +450,14 @@ namespace BrataVan.Helpers
 
         /// <summary>
         /// Fills the range with a solid colour, sets merge and bold from the flags, and centres it
-        /// horizontally when asked. Note the order the flags are applied in: IsBold sets Merge and
-        /// IsMerge sets Bold.
+        /// horizontally when asked.
         /// </summary>
         private static void SetStyleCell(string rangeCell, string colorHex, ref ExcelWorksheet worksheet, bool IsBold = false, bool IsMerge = false, bool IsCentered = false)
         {
             worksheet.Cells[rangeCell].Style.Fill.PatternType = ExcelFillStyle.Solid;
             worksheet.Cells[rangeCell].Style.Fill.BackgroundColor.SetColor(System.Drawing.ColorTranslator.FromHtml(colorHex));
-            worksheet.Cells[rangeCell].Merge = IsBold;
-            worksheet.Cells[rangeCell].Style.Font.Bold = IsMerge;
+            worksheet.Cells[rangeCell].Merge = IsMerge;
+            worksheet.Cells[rangeCell].Style.Font.Bold = IsBold;
 
             if (IsCentered)
             {
@@ -522,9 +521,8 @@ namespace BrataVan.Helpers
                 if (periodPago == null) return NoPairedPeriod(walletPago);
 
                 List<Debt> debtsPago = debtManager.GetAllBy_v2(walletPago.Wallet_ID);
-                // The paired wallet's scheduled payments are queried with the original wallet's
-                // ID, not the paired wallet's.
-                List<CtrlScheduledPayment> ctrlScheduledPaymentsPago = scheduledPaymentManager.GetAllBy_v2(periodPago.PeriodPayment_ID, wallet.Wallet_ID);
+                // The paired wallet's scheduled payments, with the bank data its providers have in it.
+                List<CtrlScheduledPayment> ctrlScheduledPaymentsPago = scheduledPaymentManager.GetAllBy_v2(periodPago.PeriodPayment_ID, walletPago.Wallet_ID);
 
                 GetWorkBookSaldos(excelPackage, debtsPago, ctrlScheduledPaymentsPago, walletPago, periodPago);
             }
@@ -541,7 +539,7 @@ namespace BrataVan.Helpers
                 if (periodSaldos == null) return NoPairedPeriod(walletSaldos);
 
                 List<Debt> debtSaldos = debtManager.GetAllBy_v2(walletSaldos.Wallet_ID);
-                List<CtrlScheduledPayment> ctrlScheduledPaymentsSaldos = scheduledPaymentManager.GetAllBy_v2(periodSaldos.PeriodPayment_ID, wallet.Wallet_ID);
+                List<CtrlScheduledPayment> ctrlScheduledPaymentsSaldos = scheduledPaymentManager.GetAllBy_v2(periodSaldos.PeriodPayment_ID, walletSaldos.Wallet_ID);
 
                 GetWorkBookSaldos(excelPackage, debtSaldos, ctrlScheduledPaymentsSaldos, walletSaldos, periodSaldos);
             }
@@ -593,8 +591,8 @@ namespace BrataVan.Helpers
                 if (periodP == null) return NoPairedPeriod(walletP);
 
                 // Same pairing as ExportSaldosExcel, and here too the scheduled payments are read
-                // with the original wallet's ID.
-                List<CtrlScheduledPayment> scheduledPaymentsP = scheduledPaymentManager.GetAllBy_v2(periodP.PeriodPayment_ID, wallet.Wallet_ID);
+                // with the paired wallet's ID.
+                List<CtrlScheduledPayment> scheduledPaymentsP = scheduledPaymentManager.GetAllBy_v2(periodP.PeriodPayment_ID, walletP.Wallet_ID);
 
                 GetWorkBookPagos(excelPackage, scheduledPaymentsP, periodP, walletP);
             }
@@ -609,7 +607,7 @@ namespace BrataVan.Helpers
                 var periodP = periodManager.Get(walletP.Wallet_ID, period.PeriodPayment_ID);
                 if (periodP == null) return NoPairedPeriod(walletP);
 
-                List<CtrlScheduledPayment> scheduledPaymentsP = scheduledPaymentManager.GetAllBy_v2(periodP.PeriodPayment_ID, wallet.Wallet_ID);
+                List<CtrlScheduledPayment> scheduledPaymentsP = scheduledPaymentManager.GetAllBy_v2(periodP.PeriodPayment_ID, walletP.Wallet_ID);
 
                 GetWorkBookPagos(excelPackage, scheduledPaymentsP, periodP, walletP);
             }
@@ -765,7 +763,7 @@ namespace BrataVan.Helpers
 
             var row = worksheet.Cells[2, 1, 2, columnCount];
             row.Style.Font.Bold = true;
-            cell.Style.Font.Size = 12;
+            row.Style.Font.Size = 12;
             row.Style.Border.BorderAround(ExcelBorderStyle.Thin);
             row.Style.HorizontalAlignment = ExcelHorizontalAlignment.Center;
             row.Style.VerticalAlignment = ExcelVerticalAlignment.Center;
@@ -849,7 +847,7 @@ namespace BrataVan.Helpers
             worksheet.Column(8).AutoFit();
 
             // Page setup for printing
-            worksheet.PrinterSettings.PrintArea = worksheet.Cells[$"A1:C{debts.Count()}"];
+            worksheet.PrinterSettings.PrintArea = worksheet.Cells[$"A1:F{row2}"];
             worksheet.PrinterSettings.Orientation = eOrientation.Portrait;
             worksheet.PrinterSettings.FitToPage = true;
             worksheet.PrinterSettings.FitToWidth = 1; // 1 page wide
@@ -888,7 +886,7 @@ namespace BrataVan.Helpers
             var row = worksheet.Cells[2, 1, 2, 6];
             if (wallet.Name.Equals("Cartera proveedores") || wallet.Name.Equals("Cartera proyectos")) row = worksheet.Cells[2, 1, 2, 8];
             row.Style.Font.Bold = true;
-            cell.Style.Font.Size = 12;
+            row.Style.Font.Size = 12;
             row.Style.Border.BorderAround(ExcelBorderStyle.Thin);
             row.Style.HorizontalAlignment = ExcelHorizontalAlignment.Center;
             row.Style.VerticalAlignment = ExcelVerticalAlignment.Center;
@@ -975,7 +973,7 @@ namespace BrataVan.Helpers
             worksheet.Cells[row2, 5].Formula = $"SUM(E3:E{(row2 - 1)})";
 
             // Page setup for printing
-            worksheet.PrinterSettings.PrintArea = worksheet.Cells[$"A1:C{payments.Count()}"];
+            worksheet.PrinterSettings.PrintArea = worksheet.Cells[1, 1, row2, cell.End.Column];
             worksheet.PrinterSettings.Orientation = eOrientation.Portrait;
             worksheet.PrinterSettings.FitToPage = true;
             worksheet.PrinterSettings.FitToWidth = 1; // 1 page wide
@@ -1155,7 +1153,7 @@ namespace BrataVan.Helpers
             worksheet.Cells[$"H{row2}:H{row2}"].Style.Border.Top.Style = ExcelBorderStyle.Thin;
 
             // Page setup for printing
-            worksheet.PrinterSettings.PrintArea = worksheet.Cells[$"A1:C{payments.Count()}"];
+            worksheet.PrinterSettings.PrintArea = worksheet.Cells[$"A1:H{row2}"];
             worksheet.PrinterSettings.Orientation = eOrientation.Portrait;
             worksheet.PrinterSettings.FitToPage = true;
             worksheet.PrinterSettings.FitToWidth = 1; // 1 page wide
@@ -1275,7 +1273,7 @@ namespace BrataVan.Helpers
             worksheet.Cells[rowInit, cellInit + 2].Value = "1,204,773.88";
             worksheet.Cells[rowInit, cellInit + 2].Style.HorizontalAlignment = ExcelHorizontalAlignment.Right;
             worksheet.Cells[rowInit, cellInit + 3].Value = "";
-            worksheet.Cells[rowInit, cellInit + 3].Value = "1,204,773.88";
+            worksheet.Cells[rowInit, cellInit + 4].Value = "1,204,773.88";
             worksheet.Cells[rowInit, cellInit + 4].Style.HorizontalAlignment = ExcelHorizontalAlignment.Right;
             rowInit++;
             worksheet.Cells[rowInit, cellInit + 1].Value = "Proveedores";
