@@ -95,7 +95,7 @@ public static class XmlHelper
 
         // The TimbreFiscalDigital namespace is found by local name, because its prefix is not
         // known in advance.
-        if (complementoNode.HasElements)
+        if (complementoNode != null && complementoNode.HasElements)
         {
             // Si existe el nodo Complemento, continuar extrayendo el UUID
             XNamespace nsTfd = GetNamespace(new XDocument(complementoNode), "TimbreFiscalDigital");

@@ -63,6 +63,18 @@ public class XmlHelperTests
         Assert.Equal("6F3A2B1C-1111-4A2B-9C3D", xml.Folio);
     }
 
+    [Fact]
+    public void IncomeInvoice_WithoutComplemento_IsReadWithoutUuid()
+    {
+        var path = WriteCfdi("I", "MXN", "");
+        File.WriteAllLines(path, File.ReadAllLines(path).Where(l => !l.Contains("Complemento")));
+
+        var xml = XmlHelper.GetModel(path, "f.xml");
+
+        Assert.Null(xml.UUID);
+        Assert.Equal(1160.5, xml.TotalMXN);
+    }
+
     [Theory]
     [InlineData("E")]
     public void OtherVoucherType_GivesNull(string tipo)
