@@ -1,6 +1,7 @@
 using Logic.Models.Finance;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -50,11 +51,11 @@ public static class XmlHelper
         // defaults.
         if (model.Moneda.Equals("MXN"))
         {
-            model.TotalMXN = rootNode.Attribute("Total") != null ? double.Parse(rootNode.Attribute("Total").Value) : 0;
+            model.TotalMXN = rootNode.Attribute("Total") != null ? double.Parse(rootNode.Attribute("Total").Value, CultureInfo.InvariantCulture) : 0;
         }
         else if (model.Moneda.Equals("USD"))
         {
-            model.TotalUSD = rootNode.Attribute("Total") != null ? double.Parse(rootNode.Attribute("Total").Value) : 0;
+            model.TotalUSD = rootNode.Attribute("Total") != null ? double.Parse(rootNode.Attribute("Total").Value, CultureInfo.InvariantCulture) : 0;
         }
 
 
@@ -69,11 +70,11 @@ public static class XmlHelper
             {
                 string description = item.Attribute("Descripcion") != null ? item.Attribute("Descripcion").Value : "";
                 string claveProdServ = item.Attribute("ClaveProdServ") != null ? item.Attribute("ClaveProdServ").Value : "";
-                // double.Parse uses the current culture, so a culture with a comma decimal
-                // separator misreads amounts like "1.50".
-                double cantidad = item.Attribute("Cantidad") != null ? double.Parse(item.Attribute("Cantidad").Value) : 0;
-                double total = item.Attribute("Importe") != null ? double.Parse(item.Attribute("Importe").Value) : 0;
-                double valorUnitario = item.Attribute("ValorUnitario") != null ? double.Parse(item.Attribute("ValorUnitario").Value) : 0;
+                // Amounts are read with the invariant culture, because CFDI writes them with a dot
+                // ("1.50") whatever the machine's culture.
+                double cantidad = item.Attribute("Cantidad") != null ? double.Parse(item.Attribute("Cantidad").Value, CultureInfo.InvariantCulture) : 0;
+                double total = item.Attribute("Importe") != null ? double.Parse(item.Attribute("Importe").Value, CultureInfo.InvariantCulture) : 0;
+                double valorUnitario = item.Attribute("ValorUnitario") != null ? double.Parse(item.Attribute("ValorUnitario").Value, CultureInfo.InvariantCulture) : 0;
 
                 conceptosList.Add(new ConceptosXml
                 {
@@ -126,11 +127,11 @@ public static class XmlHelper
             {
                 if (item.Attribute("TotalImpuestosRetenidos") != null)
                 {
-                    model.TotalRetenciones = double.Parse(item.Attribute("TotalImpuestosRetenidos").Value);
+                    model.TotalRetenciones = double.Parse(item.Attribute("TotalImpuestosRetenidos").Value, CultureInfo.InvariantCulture);
                 }
                 if (item.Attribute("TotalImpuestosTrasladados") != null)
                 {
-                    model.TotalImpuestosTransladados = double.Parse(item.Attribute("TotalImpuestosTrasladados").Value);
+                    model.TotalImpuestosTransladados = double.Parse(item.Attribute("TotalImpuestosTrasladados").Value, CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -138,7 +139,7 @@ public static class XmlHelper
         var trasladoNode = xmlDoc.Descendants(nsCfdi + "Traslado").FirstOrDefault();
         if (trasladoNode != null && trasladoNode.Attribute("TasaOCuota") != null)
         {
-            model.TasaCuota = double.Parse(trasladoNode.Attribute("TasaOCuota").Value);
+            model.TasaCuota = double.Parse(trasladoNode.Attribute("TasaOCuota").Value, CultureInfo.InvariantCulture);
         }
 
 
