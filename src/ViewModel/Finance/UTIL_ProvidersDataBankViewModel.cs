@@ -73,6 +73,11 @@ public class UTIL_ProvidersDataBankViewModel : INotifyPropertyChanged
         {
             _allProviderDataBanks = providerDataBankManager.DataList;
         }
+        else
+        {
+            _allProviderDataBanks ??= new List<ProviderDataBank>();
+            HandyControl.Controls.Growl.Error("Error al cargar datos bancarios: " + providerDataBankManager.Message);
+        }
         PageLoad();
     }
     private void Save()
@@ -104,6 +109,7 @@ public class UTIL_ProvidersDataBankViewModel : INotifyPropertyChanged
                 SelectedProvider.IsPrincipal = true;
                 SeedData();
             }
+            else HandyControl.Controls.MessageBox.Show("Error al guardar datos bancarios: " + providerDataBankManager.Message, "", MessageBoxButton.OK, MessageBoxImage.Error);
         }
         else if (SelectedProvider is not null && SelectedProvider.id_providerDataBank > 0)
         {
