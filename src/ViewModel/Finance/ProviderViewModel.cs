@@ -133,8 +133,9 @@ public class ProviderViewModel : INotifyPropertyChanged
             if (!_ProviderManager.Success)
             {
                 HandyControl.Controls.MessageBox.Show(_ProviderManager.Message);
-                // On failure _allItems keeps its previous value, which is null on the first load,
-                // so the grid stays empty. On an exception it becomes an empty list instead.
+                // On failure _allItems keeps its previous value, or is an empty list on the first
+                // load, so the grid stays empty. On an exception it becomes an empty list instead.
+                _allItems ??= new List<UTIL_Provider>();
                 return;
             }
 
@@ -284,6 +285,7 @@ public class ProviderViewModel : INotifyPropertyChanged
                     {
                         provider.Provider_ID = _ProviderManager.InsertedId;
                         provider.HasChange = false;
+                        _allItems.Add(provider);
                     }
                 }
             }
