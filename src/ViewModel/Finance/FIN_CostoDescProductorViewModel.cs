@@ -44,7 +44,7 @@ namespace BrataVan.ViewModel.Finance
 			_IdPalletizado = idPalletizado;
 			CostosDescProductores = new ObservableCollection<Costos_DescProductor>();
 			SeedData();
-			InsertCommand = new RelayCommandHelper(Insert);
+			InsertCommand = new RelayCommandHelper(Insert, CanUpdateOrDelete);
             UpdateCommand = new RelayCommandHelper(Update, CanUpdateOrDelete);
             DeleteCommand = new RelayCommandHelper(Delete, CanUpdateOrDelete);
 		}
@@ -94,12 +94,13 @@ namespace BrataVan.ViewModel.Finance
             {
                 conn.Open();
                 var query = "INSERT INTO Costos_DescProductor (Concepto, Descuento, Id_Paletizado) VALUES (@Concepto, @Descuento, @Id_Paletizado)";
-                var cmd = new SqlCommand(query, conn);
+                var cmd = new SqlCommand(query + "; SELECT CAST(SCOPE_IDENTITY() AS int)", conn);
                 cmd.Parameters.AddWithValue("@Concepto", newItem.Concepto);
                 cmd.Parameters.AddWithValue("@Descuento", newItem.Descuento);
                 cmd.Parameters.AddWithValue("@Id_Paletizado", newItem.Id_Paletizado);
-                // If the command throws, the new item is never added to the list.
-                cmd.ExecuteNonQuery();
+                // If the command throws, the new item is never added to the list. The new row's id
+                // is read back so a later update or delete of this item reaches it.
+                newItem.Id_DesctoProductor = (int)cmd.ExecuteScalar();
             }
             CostosDescProductores.Add(newItem);
         }
@@ -140,7 +141,7 @@ namespace BrataVan.ViewModel.Finance
         }
 
         /// <summary>
-        /// Update and Delete are enabled only while a row is selected.
+        /// Insert, Update and Delete are enabled only while a row is selected.
         /// </summary>
         private bool CanUpdateOrDelete() => SelectedCostosDescProductor != null;
 
