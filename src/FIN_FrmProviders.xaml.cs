@@ -38,6 +38,8 @@ namespace BrataVan
 
         private void dgProviders_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
+            if (e.EditAction == DataGridEditAction.Cancel)
+                return;
             if (e.Row.Item is not UTIL_Provider provider)
                 return;
 
