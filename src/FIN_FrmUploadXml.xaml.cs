@@ -106,10 +106,13 @@ namespace BrataVan
                                 model.FileName = string.Format("{0}_{1}", model.UUID, model.Xml_Id);
                                 xmlManager.Insert(model);
 
-                                // A failed insert is only written to the error log with user 0;
-                                // the loop continues and nothing is shown on screen for that file.
+                                // A failed insert is written to the error log with user 0 and
+                                // listed with the files not saved; the loop continues.
                                 if (!xmlManager.Success)
+                                {
                                     errorLogManager.Insert(new UTIL_ErrorLog { IdUser = 0, ErrorMessage = xmlManager.Message, LogDate = DateTime.Now });
+                                    notValidFiles += "El archivo " + Path.GetFileName(filePath) + " no se guardó: " + xmlManager.Message + " * ";
+                                }
                             }
                             else
                             {
@@ -135,10 +138,11 @@ namespace BrataVan
             }
             catch (Exception err)
             {
-                // Any exception stops the remaining files; those already inserted stay inserted,
-                // and the user sees nothing beyond the log entry.
+                // Any exception stops the remaining files; those already inserted stay inserted.
+                // The error is logged and shown.
                 UTIL_ErrorLogManager errorLogManager = new();
                 errorLogManager.Insert(new UTIL_ErrorLog { IdUser = 0, ErrorMessage = err.Message, LogDate = DateTime.Now });
+                MessageBox.Show("Ocurrió un error, no se cargaron los archivos restantes: " + err.Message);
             }
         }
 
