@@ -20,7 +20,7 @@ namespace BrataVan
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            DataContext = new BrataVan.ViewModel.Finance.PeriodPaymentViewModel(_WalletID);
+            DataContext = new BrataVan.ViewModel.Finance.PeriodPaymentViewModel(_WalletID) { _IdUsuario = _IdUsuario };
         }
 
         /// <summary>

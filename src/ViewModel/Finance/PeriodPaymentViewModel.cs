@@ -21,6 +21,7 @@ namespace BrataVan.ViewModel.Finance
 	public class PeriodPaymentViewModel : INotifyPropertyChanged
 	{
 		public int _WalletID { get; set; }
+		public int _IdUsuario { get; set; }
 		private readonly EventAggregatorHelper _eventAggregator;
 		private List<PeriodPayment> _allItems;
 		private ObservableCollection<PeriodPayment> _periods;
@@ -126,6 +127,9 @@ namespace BrataVan.ViewModel.Finance
 						_allItems.OrderByDescending(i => i.PeriodPayment_ID).FirstOrDefault().IsActual = true;
 						SelectPeriod_Callback();
 					}
+					// Deleting the only row of the last page moves back to the page before it.
+					if (_currentPage > 1 && (_currentPage - 1) * _pageSize >= _allItems.Count())
+						CurrentPage--;
 					PageLoad();
 				}
                 else
@@ -153,7 +157,7 @@ namespace BrataVan.ViewModel.Finance
 					DateEnd = initialdate.AddDays(7),
 					IsActual = true,
 					Wallet_ID = _WalletID,
-					IdUserCreated = 1001,
+					IdUserCreated = _IdUsuario,
                 };
 
 				_PeriodPaymentManager.Insert(newPeriod);
