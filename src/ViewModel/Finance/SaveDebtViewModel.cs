@@ -149,9 +149,9 @@ public class SaveDebtViewModel : INotifyPropertyChanged, IDisposable
             hasAnyError = true;
             Debt.AddError(nameof(Debt.ConceptCustom), "El campo es requerido");
         }
-        // Exactly one of TotalMXN and TotalUSD must be non-zero. Both errors are attached to
-        // TotalMXN.
-        if (Debt.TotalMXN == 0 && Debt.TotalUSD == 0)
+        // Exactly one of TotalMXN and TotalUSD must be non-zero, and above 0. Both errors are
+        // attached to TotalMXN.
+        if (Debt.TotalMXN <= 0 && Debt.TotalUSD <= 0)
         {
             hasAnyError = true;
             Debt.AddError(nameof(Debt.TotalMXN), "El campo debe ser mayor a 0.");
